@@ -1418,7 +1418,7 @@ namespace dradalix
 
             if (filtermethod.Equals("WI"))
             {
-                pres2 = ed.SelectWindow(maxp2, minp3);
+                pres2 = ed.SelectWindow(minp2, minp3);
             }
             else
             {

@@ -1,0 +1,71 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace dradalix.Tests
+{
+    /// <summary>apd DWG: every frame like the template, with what lies inside it, to its own drawing file.</summary>
+    public class SplitTests
+    {
+        static string[] Written(string folder) =>
+            Directory.GetFiles(Path.Combine(folder, "dwg")).Select(Path.GetFileName).OrderBy(n => n).ToArray();
+
+        [Fact]
+        public void Counter_names_each_polyline_frame_and_keeps_its_own_entities()
+        {
+            Cad.NewPluginFolder();
+            string folder = Cad.Temp();
+            Run run = Cad.Host(Cad.Frames, "apd DWG\n0,-400\n-50,-600\n1000,-100",
+                Cad.Dialog("txtFolder", folder, "txtPrefix", "S", "txtCounter", "1", "cboNaming", 1));
+            Assert.Equal(new[] { "S 001.dwg", "S 002.dwg" }, Written(folder));
+            string[] texts = Cad.Records(Path.Combine(folder, "dwg", "S 002.dwg"), "TEXT");
+            Assert.Equal(2, texts.Length);
+            Assert.Contains(texts, t => t.Contains("text=B-202"));
+            Assert.Single(Cad.Records(Path.Combine(folder, "dwg", "S 002.dwg"), "LWPOLYLINE"));
+        }
+
+        [Fact]
+        public void Layer_texts_name_each_block_frame_after_the_counter()
+        {
+            Cad.NewPluginFolder();
+            string folder = Cad.Temp();
+            Cad.Host(Cad.Frames, "apd DWG\n0,100\n-50,-50\n1400,500",
+                Cad.Dialog("txtFolder", folder, "txtCounter", "7", "cboNaming", 0, "txtNumberLayer", "NO", "txtNameLayer", "NAME"));
+            Assert.Equal(new[] { "7 A-101 PLAN-1.dwg", "7 A-102 PLAN-2.dwg", "7 A-103 PLAN-3.dwg" }, Written(folder));
+            string turned = Path.Combine(folder, "dwg", "7 A-103 PLAN-3.dwg");
+            Assert.Single(Cad.Records(turned, "INSERT"));
+            Assert.Equal(2, Cad.Records(turned, "TEXT").Length);
+        }
+
+        [Fact]
+        public void Picked_areas_name_each_block_frame_and_the_turned_one_is_read_upright()
+        {
+            Cad.NewPluginFolder();
+            string folder = Cad.Temp();
+            Run run = Cad.Host(Cad.Frames, "apd DWG\n0,100\n370,5\n415,20\n250,5\n365,20\n-50,-50\n1400,500",
+                Cad.Dialog("txtFolder", folder, "cboNaming", 2));
+            Assert.Equal(new[] { "A-101 PLAN-1.dwg", "A-102 PLAN-2.dwg", "A-103 PLAN-3.dwg" }, Written(folder));
+            Assert.Empty(run.Messages);
+        }
+
+        [Fact]
+        public void Two_picked_templates_are_refused()
+        {
+            Cad.NewPluginFolder();
+            string folder = Cad.Temp();
+            Run run = Cad.Host(Cad.Frames, "apd DWG\n-50,-50 1000,500\n-50,-50\n1400,500", Cad.Dialog("txtFolder", folder));
+            Assert.Equal(new[] { "도곽 객체를 한개만 선택바랍니다.!" }, run.Messages);
+            Assert.Empty(Written(folder));
+        }
+
+        [Fact]
+        public void An_area_without_frames_says_there_is_no_data()
+        {
+            Cad.NewPluginFolder();
+            string folder = Cad.Temp();
+            Run run = Cad.Host(Cad.Frames, "apd DWG\n0,100\n2000,2000\n3000,3000", Cad.Dialog("txtFolder", folder));
+            Assert.Equal(new[] { "자료 없음 1" }, run.Messages);
+            Assert.Empty(Written(folder));
+        }
+    }
+}
