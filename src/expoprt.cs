@@ -1649,6 +1649,17 @@ namespace dradalix
                     SelectionSet selSet = pres2.Value;
                     BlockTableRecord btr = (BlockTableRecord)acTrans1.GetObject(acBlkTbl[BlockTableRecord.ModelSpace],
                                                     ZwSoft.ZwCAD.DatabaseServices.OpenMode.ForWrite);
+                    var textStyleTable = acTrans1.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                    // A missing style is created with just its name, so it gets
+                    // default font settings.
+                    if (!textStyleTable.Has(fname))
+                    {
+                        textStyleTable.UpgradeOpen();
+                        var textStyleTableRecord = new TextStyleTableRecord();
+                        textStyleTableRecord.Name = fname;
+                        textStyleTable.Add(textStyleTableRecord);
+                        acTrans1.AddNewlyCreatedDBObject(textStyleTableRecord, true);
+                    }
 
                     foreach (ZwSoft.ZwCAD.EditorInput.SelectedObject slObj in selSet)
                     {
@@ -1661,17 +1672,6 @@ namespace dradalix
                                 // the drawing's current ones. Only the style is then set
                                 // explicitly.
                                 acEnt.SetDatabaseDefaults();
-                                var textStyleTable = acTrans1.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
-                                // A missing style is created with just its name, so it gets
-                                // default font settings.
-                                if (!textStyleTable.Has(fname))
-                                {
-                                    textStyleTable.UpgradeOpen();
-                                    var textStyleTableRecord = new TextStyleTableRecord();
-                                    textStyleTableRecord.Name = fname;
-                                    textStyleTable.Add(textStyleTableRecord);
-                                    acTrans1.AddNewlyCreatedDBObject(textStyleTableRecord, true);
-                                }
                                 acEnt.UpgradeOpen();
                                 acEnt.TextStyleId = textStyleTable[fname];
                             }
@@ -1680,7 +1680,6 @@ namespace dradalix
                             if (acEnt2 != null)
                             {
                                 acEnt2.SetDatabaseDefaults();
-                                var textStyleTable = acTrans1.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
                                 BlockTableRecord currentSpace = (BlockTableRecord)acTrans1.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite);
                                 DBObjectCollection objs = new DBObjectCollection();
                                 acEnt2.Explode(objs);
@@ -1692,9 +1691,6 @@ namespace dradalix
                                         DBText dBText = dbObj as DBText;
                                         if (dBText != null)
                                         {
-                                            // This indexer assumes fname already exists. If no
-                                            // DBText in the set created it first, the lookup fails
-                                            // and the catchless method throws.
                                             dBText.TextStyleId = textStyleTable[fname];
                                             currentSpace.AppendEntity(ent);
                                             acTrans1.AddNewlyCreatedDBObject(ent, true);

@@ -65,7 +65,8 @@ namespace dradalix.Tests
 
         public static readonly Action<Form> Cancel = f => ((Button)f.CancelButton).PerformClick();
 
-        /// <summary>Runs the host on the drawing with these lines typed; each export dialog gets the next answer, each message box is read and closed.</summary>
+        /// <summary>Runs the host on the drawing with the start-up command dradalix and these lines typed; each export
+        /// dialog gets the next answer, each message box is read and closed.</summary>
         public static Run Host(string drawing, string input, params Action<Form>[] answers)
         {
             var run = new Run();
@@ -88,7 +89,7 @@ namespace dradalix.Tests
             var output = new StringWriter();
             TextWriter oldOut = Console.Out;
             Console.SetOut(output);
-            Console.SetIn(new StringReader(input + "\nQUIT\n"));
+            Console.SetIn(new StringReader("dradalix\n" + input + "\nQUIT\n"));
             timer.Start();
             try
             {
