@@ -182,17 +182,28 @@ namespace ZwSoft.ZwCAD.EditorInput
             view = new ViewTableRecord { CenterPoint = value.CenterPoint, Width = value.Width, Height = value.Height };
         }
 
-        /// <summary>Prints the prompt and reads one line: "x,y" points separated by spaces; null for an empty line.</summary>
+        /// <summary>Prints the prompt and reads one line: "x,y" points separated by spaces; null for an empty line.
+        /// A line that is not points is refused and the prompt asked again.</summary>
         static Point3d[] Read(string prompt)
         {
-            Console.Write(prompt);
-            string line = Console.In.ReadLine();
-            if (string.IsNullOrWhiteSpace(line)) return null;
-            return line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(p =>
+            while (true)
             {
-                double[] v = p.Split(',').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
-                return new Point3d(v[0], v[1], v.Length > 2 ? v[2] : 0);
-            }).ToArray();
+                Console.Write(prompt);
+                string line = Console.In.ReadLine();
+                if (string.IsNullOrWhiteSpace(line)) return null;
+                try
+                {
+                    return line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(p =>
+                    {
+                        double[] v = p.Split(',').Select(x => double.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+                        return new Point3d(v[0], v[1], v.Length > 2 ? v[2] : 0);
+                    }).ToArray();
+                }
+                catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+                {
+                    Console.Write("\nInvalid point.");
+                }
+            }
         }
 
         IEnumerable<Entity> Space(SelectionFilter filter) => Selectable(document.Database).Where(e => filter == null || filter.Matches(e));
