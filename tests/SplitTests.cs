@@ -14,8 +14,10 @@ namespace dradalix.Tests
         public void Counter_names_each_polyline_frame_and_keeps_its_own_entities()
         {
             Cad.NewPluginFolder();
-            string folder = Cad.Temp();
-            Run run = Cad.Host(Cad.Frames, "apd DWG\n0,-400\n-50,-600\n1000,-100",
+            string folder = Cad.Temp(), drawing = Path.Combine(folder, "frames.dwg");
+            // a third polyline frame of another colour is no frame like the template
+            File.WriteAllText(drawing, File.ReadAllText(Cad.Frames) + "LWPOLYLINE layer=PFRAME color=2 lw=30 closed=1 pts=1000,-500;1420,-500;1420,-203;1000,-203\n");
+            Run run = Cad.Host(drawing, "apd DWG\n0,-400\n-50,-600\n1500,-100",
                 Cad.Dialog("txtFolder", folder, "txtPrefix", "S", "txtCounter", "1", "cboNaming", 1));
             Assert.Equal(new[] { "S 001.dwg", "S 002.dwg" }, Written(folder));
             string[] texts = Cad.Records(Path.Combine(folder, "dwg", "S 002.dwg"), "TEXT");
@@ -28,8 +30,10 @@ namespace dradalix.Tests
         public void Layer_texts_name_each_block_frame_after_the_counter()
         {
             Cad.NewPluginFolder();
-            string folder = Cad.Temp();
-            Cad.Host(Cad.Frames, "apd DWG\n0,100\n-50,-50\n1400,500",
+            string folder = Cad.Temp(), drawing = Path.Combine(folder, "frames.dwg");
+            // a frame of another block is no frame like the template
+            File.WriteAllText(drawing, File.ReadAllText(Cad.Frames) + "BLOCK name=A2 base=0,0\nLWPOLYLINE closed=1 pts=0,0;594,0;594,420;0,420\nEND\nINSERT block=A2 at=1400,0\n");
+            Cad.Host(drawing, "apd DWG\n0,100\n-50,-50\n2100,500",
                 Cad.Dialog("txtFolder", folder, "txtCounter", "7", "cboNaming", 0, "txtNumberLayer", "NO", "txtNameLayer", "NAME"));
             Assert.Equal(new[] { "7 A-101 PLAN-1.dwg", "7 A-102 PLAN-2.dwg", "7 A-103 PLAN-3.dwg" }, Written(folder));
             string turned = Path.Combine(folder, "dwg", "7 A-103 PLAN-3.dwg");
@@ -42,10 +46,13 @@ namespace dradalix.Tests
         {
             Cad.NewPluginFolder();
             string folder = Cad.Temp();
-            Run run = Cad.Host(Cad.Frames, "apd DWG\n0,100\n370,5\n415,20\n250,5\n365,20\n-50,-50\n1400,500",
+            string before = Path.Combine(folder, "before.dwg"), after = Path.Combine(folder, "after.dwg");
+            Run run = Cad.Host(Cad.Frames, "SAVEAS " + before + "\napd DWG\n0,100\n370,5\n415,20\n250,5\n365,20\n-50,-50\n1400,500\nSAVEAS " + after,
                 Cad.Dialog("txtFolder", folder, "cboNaming", 2));
             Assert.Equal(new[] { "A-101 PLAN-1.dwg", "A-102 PLAN-2.dwg", "A-103 PLAN-3.dwg" }, Written(folder));
             Assert.Empty(run.Messages);
+            // the turned frame was read turned upright and left as it was
+            Assert.Equal(File.ReadAllText(before), File.ReadAllText(after));
         }
 
         [Fact]

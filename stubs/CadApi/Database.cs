@@ -30,7 +30,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         internal ObjectId(DBObject o) { obj = o; }
         public static ObjectId Null => default(ObjectId);
         public bool IsNull => obj == null;
-        public RXClass ObjectClass => new RXClass(obj.DxfName, obj.GetType().Name);
+        public RXClass ObjectClass => new RXClass(obj.DxfName);
         public bool Equals(ObjectId o) => ReferenceEquals(obj, o.obj);
         public override bool Equals(object o) => o is ObjectId id && Equals(id);
         public override int GetHashCode() => obj == null ? 0 : obj.GetHashCode();
@@ -54,8 +54,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     {
         readonly List<DBObject> items = new List<DBObject>();
         public int Add(DBObject o) { items.Add(o); return items.Count - 1; }
-        public int Count => items.Count;
-        public DBObject this[int i] => items[i];
         public IEnumerator<DBObject> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
     }
@@ -64,7 +62,6 @@ namespace ZwSoft.ZwCAD.DatabaseServices
     {
         internal Database db;
         public ObjectId ObjectId => db == null ? ObjectId.Null : new ObjectId(this);
-        public Database Database => db;
         public bool IsErased { get; private set; }
         // Objects are always open for write here; the transaction keeps what it needs to undo.
         public void UpgradeOpen() { }
@@ -198,9 +195,9 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         internal List<ObjectId> entities = new List<ObjectId>();
         internal override void CopyLists() { entities = new List<ObjectId>(entities); }
 
-        public Point3d Origin { get; set; }
+        internal Point3d Origin { get; set; }
         /// <summary>The drawing file of an external reference; empty for a block of this drawing.</summary>
-        public string PathName { get; set; } = "";
+        internal string PathName { get; set; } = "";
         public bool IsFromExternalReference => PathName.Length > 0;
 
         public Database GetXrefDatabase(bool includeUnresolved)

@@ -119,10 +119,8 @@ namespace ZwSoft.ZwCAD.EditorInput
         ViewTableRecord view = new ViewTableRecord { Width = 1000, Height = 1000 };
 
         internal Editor(Document doc) { document = doc; }
-        public Document Document => document;
 
         public void WriteMessage(string message) { Console.Write(message); }
-        public void WriteMessage(string format, params object[] args) { Console.Write(format, args); }
 
         public PromptPointResult GetPoint(PromptPointOptions options)
         {

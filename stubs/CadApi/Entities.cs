@@ -101,7 +101,7 @@ namespace ZwSoft.ZwCAD.DatabaseServices
         internal override void CopyLists() { vertices = new List<Point3d>(vertices); }
         internal override string DxfName => "LWPOLYLINE";
 
-        public bool Closed { get; set; }
+        internal bool Closed { get; set; }
 
         public double Length => Outline().Sum(c => c.Zip(c.Skip(1), (a, b) => a.DistanceTo(b)).Sum());
 

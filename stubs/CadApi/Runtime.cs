@@ -13,11 +13,7 @@ namespace ZwSoft.ZwCAD.Runtime
     public enum CommandFlags
     {
         Modal = 0,
-        Transparent = 1,
-        UsePickSet = 2,
-        Redraw = 4,
-        NoHistory = 8,
-        Session = 0x200000
+        UsePickSet = 2
     }
 
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
@@ -37,9 +33,8 @@ namespace ZwSoft.ZwCAD.Runtime
 
     public class RXClass
     {
-        internal RXClass(string dxfName, string name) { DxfName = dxfName; Name = name; }
+        internal RXClass(string dxfName) { DxfName = dxfName; }
         public string DxfName { get; }
-        public string Name { get; }
     }
 }
 
