@@ -63,7 +63,7 @@ namespace dradalix
             {
                 cboFont = Combo("cboFont", "작업", ComboBoxStyle.DropDownList, "font", "style");
                 cboFont.SelectedIndex = 0;
-                txtFontName = Text_("txtFontName", "글꼴/스타일 이름", "");
+                txtFontName = Field("txtFontName", "글꼴/스타일 이름", "");
             }
             else
             {
@@ -78,15 +78,15 @@ namespace dradalix
                     styles.Add(s);
                 }
                 cboStyle = Combo("cboStyle", "플롯 스타일", ComboBoxStyle.DropDown, styles.ToArray());
-                txtFolder = Text_("txtFolder", "폴더", "");
-                txtPrefix = Text_("txtPrefix", "파일명 앞글자", "");
-                txtCounter = Text_("txtCounter", "시작번호", "1");
+                txtFolder = Field("txtFolder", "폴더", "");
+                txtPrefix = Field("txtPrefix", "파일명 앞글자", "");
+                txtCounter = Field("txtCounter", "시작번호", "1");
                 cboNaming = Combo("cboNaming", "파일명 방식", ComboBoxStyle.DropDownList, "0 레이어의 텍스트", "1 번호", "2 선택 영역의 텍스트");
                 cboNaming.SelectedIndex = 1;
                 chkFit = Check("chkFit", "용지에 맞춤", false);
-                txtNameLayer = Text_("txtNameLayer", "도면명 레이어", "");
-                txtNumberLayer = Text_("txtNumberLayer", "도면번호 레이어", "");
-                txtMargin = Text_("txtMargin", "여백(%)", "0");
+                txtNameLayer = Field("txtNameLayer", "도면명 레이어", "");
+                txtNumberLayer = Field("txtNumberLayer", "도면번호 레이어", "");
+                txtMargin = Field("txtMargin", "여백(%)", "0");
                 cboDevice.TextChanged += (s, e) => FillPaper();
                 if (cboDevice.Items.Count > 0)
                 {
@@ -177,7 +177,7 @@ namespace dradalix
             return c;
         }
 
-        private TextBox Text_(string name, string label, string text)
+        private TextBox Field(string name, string label, string text)
         {
             TextBox t = new TextBox { Name = name, Text = text };
             Row(label, t);
