@@ -164,12 +164,11 @@ namespace ZwSoft.ZwCAD.PlottingServices
         public void Dispose() { }
     }
 
-    /// <summary>The plot progress window; the stand-in keeps its values and shows nothing.</summary>
+    /// <summary>The plot progress window; the stand-in shows nothing, so its texts and positions go unused.</summary>
     public class PlotProgressDialog : IDisposable
     {
-        readonly Dictionary<PlotMessageIndex, string> messages = new Dictionary<PlotMessageIndex, string>();
         public PlotProgressDialog(bool isPreview, int numberOfSheets, bool showCancelSheetButton) { }
-        public void set_PlotMsgString(PlotMessageIndex index, string value) { messages[index] = value; }
+        public void set_PlotMsgString(PlotMessageIndex index, string value) { }
         public int LowerPlotProgressRange { get; set; }
         public int UpperPlotProgressRange { get; set; }
         public int PlotProgressPos { get; set; }
