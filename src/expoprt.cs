@@ -1949,10 +1949,7 @@ namespace dradalix
                                     // maxxxx is filled by InsertBlock6 and is treated as the
                                     // inserted width. The next file starts 100 units to its right.
                                     xx1 = xx1 + maxxxx + 100;
-                                    // The call compares with the count of all files, not only DWG
-                                    // files. With other files in the folder, the explode step is
-                                    // not reached.
-                                    if (dir.GetFiles().Count() == no)
+                                    if (dir.GetFiles().Count(f => f.Extension.ToLower().CompareTo(".dwg") == 0) == no)
                                     {
                                         ExplodeEntities();
                                     }

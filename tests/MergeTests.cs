@@ -14,6 +14,7 @@ namespace dradalix.Tests
             string folder = Cad.Temp(), saved = Path.Combine(Cad.Temp(), "merged.dwg");
             File.WriteAllText(Path.Combine(folder, "a.dwg"), "LWPOLYLINE closed=1 pts=0,0;100,0;100,50;0,50\nTEXT at=10,10 h=5 text=AAA\n");
             File.WriteAllText(Path.Combine(folder, "b.dwg"), "CIRCLE at=30,30 r=30\nTEXT at=5,5 h=5 text=BBB\n");
+            File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a drawing");
             Cad.Host(null, "apdu DWGU\n0,0\n-10,-10 1000,1000\nSAVEAS " + saved, Cad.Dialog("txtFolder", folder));
             string[] model = File.ReadAllLines(saved).SkipWhile(l => !l.StartsWith("END")).Skip(1).SkipWhile(l => !l.StartsWith("END")).Skip(1).ToArray();
             Assert.DoesNotContain(model, l => l.StartsWith("INSERT"));

@@ -35,6 +35,7 @@ namespace CadHost
 
             while (true)
             {
+                System.Windows.Forms.Application.DoEvents();
                 Console.Write("\nCommand: ");
                 string line = Console.In.ReadLine();
                 if (line == null) break;
