@@ -28,11 +28,11 @@ namespace dradalix
         #region < BUILD MENU FUNCTIONS >
 
         [CommandMethod("bml")]
-        public void BuildMenuCUI_load(string Exepath_ )
+        public void BuildMenuCUI_load()
         {
             try
             {
-                string MenuFile = Exepath_ + "dradalix.cuix";
+                string MenuFile = dbconn.ExePath + "dradalix.cuix";
                 Document doc = Application.DocumentManager.MdiActiveDocument;
                 if (doc == null)
                 {
@@ -106,8 +106,9 @@ namespace dradalix
 
                 if (!UtilWF.Get_ReadText(dbconn.ExePath + "loadcuix.txt").Equals("yes"))
                 {
+                    var fdia = Application.GetSystemVariable("FILEDIA");
                     Application.SetSystemVariable("FILEDIA", 0);
-                    doc.SendStringToExecute("_.cuiload " + MenuFile + " ", false, false, false);
+                    doc.SendStringToExecute("_.cuiload \"" + MenuFile + "\" (setvar \"FILEDIA\" " + fdia + ") ", false, false, false);
                     UtilWF.Add_Text2(dbconn.ExePath + "loadcuix.txt", "yes");
                 }
             }
@@ -125,7 +126,7 @@ namespace dradalix
 
                 var fdia = Application.GetSystemVariable("FILEDIA");
                 Application.SetSystemVariable("FILEDIA", 0);
-                Application.DocumentManager.MdiActiveDocument.SendStringToExecute("_.cuiunload \"" + MenuFile + "\" ", false, false, false);
+                Application.DocumentManager.MdiActiveDocument.SendStringToExecute("_.cuiunload \"" + MenuFile + "\" (setvar \"FILEDIA\" " + fdia + ") ", false, false, false);
                 UtilWF.Add_Text2(dbconn.ExePath + "loadcuix.txt", "");
             }
             catch (System.Exception ex)

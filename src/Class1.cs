@@ -97,10 +97,10 @@ namespace dradalix
             string regKey = @"SOFTWARE\" + foldername;
             try
             {
-                // DeleteSubKey removes the whole SOFTWARE\foldername key, not just keyName;
-                // keyName is not used. It throws if the key still has subkeys, and any exception
-                // makes this return false.
-                Microsoft.Win32.Registry.CurrentUser.DeleteSubKey(regKey);
+                // Only the value keyName is deleted. A missing key or value throws, and any
+                // exception makes this return false.
+                using (Microsoft.Win32.RegistryKey regkeyOpt = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(regKey, true))
+                    regkeyOpt.DeleteValue(keyName);
                 retb = true;
             }
 #pragma warning disable CS0168 // 変数 'ea' は宣言されましたが、使用されていません。
@@ -127,9 +127,8 @@ namespace dradalix
             {
                 if (objSubKey != null)
                 {
-                    // The empty name reads the key's default value; keyName is not used. A
-                    // non-string default value makes this cast throw.
-                    strMyKey = (string)objSubKey.GetValue("");
+                    // A non-string value makes this cast throw.
+                    strMyKey = (string)objSubKey.GetValue(keyName);
                 }
             }
 

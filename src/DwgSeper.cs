@@ -114,21 +114,22 @@ namespace dradalix
 
 
                     var doc = docManager.Open(strFileName, false);
-                    doc.LockDocument();
+                    using (doc.LockDocument())
+                    {
+                        var db = doc.Database;
+                        var ed = doc.Editor;
 
-                    var db = doc.Database;
-                    var ed = doc.Editor;
 
+                        dynamic res = Application.ZcadApplication;
 
-                    dynamic res = Application.ZcadApplication;
+                        res.ZoomExtents();
+                    }
 
-                    res.ZoomExtents();
-
-                    // The document is closed and saved to strFileNameNew before the existence
-                    // check below runs.
+                    // The old target is deleted first, so the document is then closed and saved
+                    // to strFileNameNew.
+                    if (File.Exists(strFileNameNew)) { File.Delete(strFileNameNew); }
                     doc.CloseAndSave(strFileNameNew);
                     var CMDECHO = Application.GetSystemVariable("CMDECHO");
-                    if (File.Exists(strFileNameNew)) { File.Delete(strFileNameNew); }
                     Util.DelaySystem(100);
                     string st = strFileNameNew.Replace("\\", "/");
                     Util.DelaySystem(100);
@@ -251,7 +252,7 @@ namespace dradalix
                             }
                             var doc = ((dynamic)Application.ZcadApplication).ActiveDocument;
 
-                            doc.SendCommaand("(setvar \"LTSCALE\" " + "3" + ")");
+                            doc.SendCommand("(setvar \"LTSCALE\" " + "3" + ")");
                             // The transaction must be committed before SaveAs, or the circle would
                             // not be written.
                             tr.Commit();

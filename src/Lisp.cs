@@ -48,6 +48,7 @@ namespace dradalix
             try
             {
                 ZwSoft.ZwCAD.ApplicationServices.Application.SetSystemVariable(nm, cnt);
+                bRes = true;
             }
             catch (System.Exception ex)
             {
@@ -164,7 +165,7 @@ namespace dradalix
 
                     Util.DelaySystem(100);
                     bRes = true;
-                    str2 = "(princ) ";
+                    str2 = "(setvar \"CMDECHO\" " + o1.ToString() + ")(princ) ";
                     doc.SendStringToExecute(str2, true, false, false);
                 }
                 catch (System.Exception ex)
@@ -295,7 +296,8 @@ namespace dradalix
                                 "\"" + Hide_paperspace + "\" " +
                                 "\"" + strFileNameNew_name + "\" " +
                                 "\"" + Save_changes + "\" " +
-                                "\"" + Proceed_with_plot + "\") "; //sends plot command to pdf with customisations list above
+                                "\"" + Proceed_with_plot + "\") " +
+                                "(setvar \"CMDECHO\" " + o1.ToString() + ")(princ) "; //sends plot command to pdf with customisations list above
 
 
                 doc.SendStringToExecute(str2, false, false, false);
@@ -412,7 +414,7 @@ namespace dradalix
                     Util.DelaySystem(100);
                     bRes = true;
 
-                    str = "(princ) ";
+                    str = "(setvar \"CMDECHO\" " + o1.ToString() + ")(princ) ";
                     doc.SendStringToExecute(str, true, false, false);
                 }
 

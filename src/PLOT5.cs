@@ -90,21 +90,23 @@ namespace dradalix
         }
 
         /// <summary>
-        /// If any entry throws, the whole batch restarts in SetPlotSettingsAndPrint_single from the
-        /// first entry, so entries that already printed are plotted again.
+        /// If an entry throws, the batch goes on in SetPlotSettingsAndPrint_single from that entry,
+        /// so entries that already printed are not plotted again.
         /// </summary>
         public void SetPlotSettingsAndPrint(string plotter_name, Layout layout, double scale, int copy_count = 1)
         {
+            form2 = new FmProgress();
             form2.SetProgressValue_title("3.PLOT 중..");
             form2.maxr = pdfPreview.Count;
             form2.Show();
             form2.InitProgressBar1(1, "");
+            int i = 0;
             try
             {
                 PlotSettingsValidator psv = PlotSettingsValidator.Current;
                 using (PlotSettings plot_settings = new PlotSettings(layout.ModelType))
                 {
-                    for (int i = 0; i < pdfPreview.Count; i++)
+                    for (i = 0; i < pdfPreview.Count; i++)
                     {
                         string[] regions = pdfPreview[i].Split(new string[] { ";" }, StringSplitOptions.None);
 
@@ -221,7 +223,7 @@ namespace dradalix
             catch (System.Exception e)
             {
                 form2.Close();
-                SetPlotSettingsAndPrint_single(plotter_name, layout, scale, copy_count);
+                SetPlotSettingsAndPrint_single(plotter_name, layout, scale, copy_count, i);
             }
 
             form2.Close();
@@ -229,18 +231,18 @@ namespace dradalix
         }
 
         /// <summary>
-        /// Same as the batch path without the progress form. For non-"L" file output the sixth
-        /// field also selects rotation: "4.7" gives 270 degrees, "1.5" gives 90 degrees, and
-        /// anything else gives 0 degrees.
+        /// Same as the batch path without the progress form, from the entry start on. For non-"L"
+        /// file output the sixth field also selects rotation: "4.7" gives 270 degrees, "1.5" gives
+        /// 90 degrees, and anything else gives 0 degrees.
         /// </summary>
-        public void  SetPlotSettingsAndPrint_single(string plotter_name, Layout layout, double scale, int copy_count = 1)
+        public void  SetPlotSettingsAndPrint_single(string plotter_name, Layout layout, double scale, int copy_count = 1, int start = 0)
         {            
             try
             {
                 PlotSettingsValidator psv = PlotSettingsValidator.Current;
                 using (PlotSettings plot_settings = new PlotSettings(layout.ModelType))
                 {
-                    for (int i = 0; i < pdfPreview.Count; i++)
+                    for (int i = start; i < pdfPreview.Count; i++)
                     {
                         string[] regions = pdfPreview[i].Split(new string[] { ";" }, StringSplitOptions.None);
 
@@ -385,16 +387,16 @@ namespace dradalix
                 // by the rotation checks.
                 double offset = Math.Abs((size_x * size_y) - (need_layout_size.X * need_layout_size.Y));
 
-                if (string.IsNullOrEmpty(selected_media.Name) || offset < selected_media.Offset)
-                {
-                    selected_media.Update(canonical_name, offset, rotation_type);
-                }
-
-                // Paper that fits neither way is skipped, although it may already be recorded
-                // above as the best area match.
+                // Paper that fits neither way is skipped before it can be recorded as the best
+                // area match.
                 if ((rotation_type == PlotRotation.Degrees090) && ((size_y < need_layout_size.X) || (size_x < need_layout_size.Y)))
                 {
                     continue;
+                }
+
+                if (string.IsNullOrEmpty(selected_media.Name) || offset < selected_media.Offset)
+                {
+                    selected_media.Update(canonical_name, offset, rotation_type);
                 }
 
                 if (reset_to_canonical_name)
@@ -456,8 +458,7 @@ namespace dradalix
             try
             {
                 ZwSoft.ZwCAD.ApplicationServices.Application.SetSystemVariable("BACKGROUNDPLOT", 0);
-                // A plot already in progress makes this entry fail silently, because the catch
-                // below is empty.
+                // A plot already in progress makes this entry fail, and the catch below says so.
                 if (PlotFactory.ProcessPlotState != ProcessPlotState.NotPlotting)
                     throw new System.Exception("Sheet Set Progres error");
 
@@ -468,7 +469,9 @@ namespace dradalix
                 return;
             }
             catch (System.Exception e)
-            { }
+            {
+                Util.InfoMsg("알림=>", "PrintLayout  Exception : " + e.Message);
+            }
             finally
             {
                 ZwSoft.ZwCAD.ApplicationServices.Application.SetSystemVariable("BACKGROUNDPLOT", old_value);

@@ -840,6 +840,7 @@ namespace dradalix
                                             if (btr2.IsFromExternalReference)
                                             {
                                                 Util.InfoMsg("알림", "XREF는 지원하지 않습니다.블럭으로 변환하고 사용 바랍니다!.");
+                                                form1.Close();
                                                 return;
                                             }
                                             double mPolyLength = 0.0;
@@ -854,9 +855,9 @@ namespace dradalix
                                     }
                                 }
                             }
-                            // This branch runs only when the device name is literally "1". It is
-                            // also the only path that commits this transaction, for the last
-                            // polyline seen.
+                            // This branch runs only when the device name is literally "1", for the
+                            // last polyline seen. The transaction is committed either way, so the
+                            // frames that set_PolyLayer moved stay on DEFPOINTS.
                             if (plotname.Equals("1"))
                             {
                                 if (polytemp != null)
@@ -864,9 +865,9 @@ namespace dradalix
                                     polytemp.UpgradeOpen();
                                     polytemp.Layer = "DEFPOINTS";
                                     polytemp.Visible = true;
-                                    acTrans1.Commit();
                                 }
                             }
+                            acTrans1.Commit();
                             form1.Close();
                         }
                     }
@@ -988,9 +989,8 @@ namespace dradalix
                 string[] selstr = work.Split(new string[] { "_" }, StringSplitOptions.None);
                 string filename = "";
                 int seq = 1;
-                // This snapshot is taken before ptsMin is made distinct. Indices found in it
-                // therefore line up with ptsMax, ptsScale, ptsWidth and ptsAng, which are never
-                // de-duplicated.
+                // A snapshot of ptsMin. Indices found in it line up with ptsMax, ptsScale, ptsWidth
+                // and ptsAng, which are never de-duplicated.
                 List<Point3d> ptsMin2 = new List<Point3d>(ptsMin);
                 string orient = "L";
                 double ang = 0;
@@ -1045,7 +1045,7 @@ namespace dradalix
                         else
                         {
                             System.Windows.Forms.MessageBox.Show("파일명을 만들수 없습니다.\n레이어명을 다시 확인 바랍니다.");
-                            return filename;
+                            return "";
                         }
                     }
                     else if (cno.Equals("2"))
@@ -1150,11 +1150,11 @@ namespace dradalix
                     layoutName = LayoutManager.Current.CurrentLayout;
                     lisp.layout_name = layoutName;
                     // Duplicate rounded min corners collapse to one entry, so two frames at the
-                    // same spot are exported once.
-                    ptsMin = ptsMin.Distinct().ToList();
+                    // same spot are exported once. ptsMin keeps every frame, in step with ptsMax.
+                    List<Point3d> ptsMinDistinct = ptsMin.Distinct().ToList();
 
                     form1 = new FmProgress();
-                    form1.maxr = ptsMin.Count;
+                    form1.maxr = ptsMinDistinct.Count;
                     form1.SetProgressValue_title("");
                     if (selstr[0].Equals("1"))
                     {
@@ -1177,7 +1177,7 @@ namespace dradalix
                     // Sheets are numbered top to bottom and left to right in reading order. The
                     // seq counter, and so the mode "1" file number, follows this order rather than
                     // the pick order.
-                    foreach (Point3d pter in ptsMin.OrderByDescending(p => p.Y).ThenBy(p => p.X))
+                    foreach (Point3d pter in ptsMinDistinct.OrderByDescending(p => p.Y).ThenBy(p => p.X))
                     {
                         lisp.okcnt = seq;
 
@@ -1209,7 +1209,7 @@ namespace dradalix
 
                         if (selstr[0].Equals("1"))
                         {
-                            form1.InitProgressBar1(seq + 1, (seq + 1).ToString() + " / " + ptsMin.Count.ToString());
+                            form1.InitProgressBar1(seq + 1, (seq + 1).ToString() + " / " + ptsMinDistinct.Count.ToString());
                             form1.Update();
                             // A block scale greater than 1 is used as it stands. Otherwise the
                             // scale is the recorded width over 420, rounded up.
@@ -1227,7 +1227,7 @@ namespace dradalix
 
                         if (selstr[1].Equals("1"))
                         {
-                            form1.InitProgressBar1(seq + 1, (seq + 1).ToString() + " / " + ptsMin.Count.ToString());
+                            form1.InitProgressBar1(seq + 1, (seq + 1).ToString() + " / " + ptsMinDistinct.Count.ToString());
                             form1.Update();
 
                             //PDF 준비
@@ -1235,10 +1235,10 @@ namespace dradalix
 
                             if (filename.Length > 1)
                             {
-                                // Every "dwg" in the path becomes "pdf", so both the subfolder and
-                                // the extension switch. Commas become spaces in the PDF name.
-                                filename = filename.Replace("dwg", "pdf");
-                                filename = filename.Replace("dwg", "pdf");
+                                // The "dwg" subfolder and the extension become "pdf"; the rest of the
+                                // path is kept. Commas become spaces in the PDF name.
+                                filename = folder + "pdf\\" + filename.Substring((folder + "dwg\\").Length);
+                                filename = filename.Substring(0, filename.Length - ".dwg".Length) + ".pdf";
                                 filename = filename.Replace(",", " ");
                                 // Waits up to 2000 × 500 ms, about 16 minutes, for the plot engine
                                 // to go idle. If it never does, this frame gets no PDF and no
@@ -1270,7 +1270,7 @@ namespace dradalix
                             }
                             // The closing call to lisp runs once, after the last frame has been
                             // queued.
-                            if (seq == ptsMin.Count - 1)
+                            if (seq == ptsMinDistinct.Count - 1)
                             {
                                 for (int i = 0; i < 1; i++)
                                 {
@@ -1503,8 +1503,14 @@ namespace dradalix
                 drawRef = select_wblock();
                 if (drawRef != null)
                 {
-                    Point3d pmin = drawRef.Bounds.Value.MinPoint;
-                    Point3d pmax = drawRef.Bounds.Value.MaxPoint;
+                    // select_wblock's transaction has ended, so the block is opened again to read it.
+                    Extents3d bounds;
+                    using (Transaction acTrans1 = Application.DocumentManager.MdiActiveDocument.Database.TransactionManager.StartTransaction())
+                    {
+                        bounds = ((BlockReference)acTrans1.GetObject(drawRef.ObjectId, OpenMode.ForRead)).Bounds.Value;
+                    }
+                    Point3d pmin = bounds.MinPoint;
+                    Point3d pmax = bounds.MaxPoint;
 
                     // Moves the block together with everything inside its grown bounds, so the
                     // frame's contents travel with it.
@@ -1668,10 +1674,7 @@ namespace dradalix
                             ZwSoft.ZwCAD.DatabaseServices.DBText acEnt = (object)acTrans1.GetObject(slObj.ObjectId, OpenMode.ForWrite) as ZwSoft.ZwCAD.DatabaseServices.DBText;
                             if (acEnt != null)
                             {
-                                // SetDatabaseDefaults resets layer, color and other properties to
-                                // the drawing's current ones. Only the style is then set
-                                // explicitly.
-                                acEnt.SetDatabaseDefaults();
+                                // Only the style is set; layer, color and the other properties stay.
                                 acEnt.UpgradeOpen();
                                 acEnt.TextStyleId = textStyleTable[fname];
                             }
@@ -1679,7 +1682,6 @@ namespace dradalix
                             MText acEnt2 = (object)acTrans1.GetObject(slObj.ObjectId, OpenMode.ForWrite) as MText;
                             if (acEnt2 != null)
                             {
-                                acEnt2.SetDatabaseDefaults();
                                 BlockTableRecord currentSpace = (BlockTableRecord)acTrans1.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite);
                                 DBObjectCollection objs = new DBObjectCollection();
                                 acEnt2.Explode(objs);
@@ -2087,7 +2089,15 @@ namespace dradalix
                 foreach (SelectedObject so in selRes.Value)
                 {
                     Entity ent = (Entity)acTrans.GetObject(so.ObjectId, OpenMode.ForRead);
-                    ent.Explode(explodedObjs);
+                    // An entity that cannot be exploded, such as a line, is left as it is.
+                    try
+                    {
+                        ent.Explode(explodedObjs);
+                    }
+                    catch (ZwSoft.ZwCAD.Runtime.Exception)
+                    {
+                        continue;
+                    }
                     if (udel)
                     {
                         ent.UpgradeOpen();

@@ -154,7 +154,7 @@ namespace dradalix
                                 }
                                 else
                                 {
-                                    var dbrefText = acTrans.GetObject(acSSObjId, OpenMode.ForWrite) as MText;
+                                    var dbrefText = acTrans.GetObject(acSSObjId, OpenMode.ForRead) as MText;
                                     Point3d minPt = dbrefText.Bounds.Value.MinPoint;
                                     Point3d p = new Point3d(Convert.ToInt32(minPt.X), Convert.ToInt32(minPt.Y), 0);
                                     // MText.Text gives the content without the inline formatting
@@ -172,10 +172,10 @@ namespace dradalix
             }
             catch (System.Exception ex)
             {
-
+                UtilP.InfoMsg("error", ex.Message.ToString());
             }
 
-            // Any exception in the selection or the read falls through to here. The labels
+            // After an exception in the selection or the read, which is shown, the labels
             // gathered so far are still sorted and returned.
             return get_sort();
         }
@@ -211,12 +211,11 @@ namespace dradalix
             if (rlist2.Count > 0)
             {
                 // Distinct merges labels that share a rounded position into a single position
-                // entry. The lookup below then searches this reduced list.
-                ptsTextPos = ptsTextPos.Distinct().ToList();
+                // entry. The lookup below searches the full list, which pairs with rlist2.
                 int a = 0;
                 // Y runs downward first, so the top row comes first. Within a row that shares an
                 // exact rounded Y, labels go left to right.
-                foreach (var v in ptsTextPos.OrderByDescending(p => p.Y).ThenBy(p => p.X))
+                foreach (var v in ptsTextPos.Distinct().OrderByDescending(p => p.Y).ThenBy(p => p.X))
                 {
                     int idx = get_arrayindex(v.X, v.Y);
                     rlist.Add(rlist2[idx]);
@@ -235,11 +234,10 @@ namespace dradalix
             string msg = "";
             if (rlist2.Count > 0)
             {
-                ptsTextPos = ptsTextPos.Distinct().ToList();
                 int a = 0;
                 // Only X is used, so labels in the same column come out in the order the sort
                 // meets them, whatever their height.
-                foreach (var v in ptsTextPos.OrderBy(p => p.X))
+                foreach (var v in ptsTextPos.Distinct().OrderBy(p => p.X))
                 {
                     int idx = get_arrayindex(v.X, v.Y);
                     rlist.Add(rlist2[idx]);
@@ -258,9 +256,8 @@ namespace dradalix
             string msg = "";
             if (rlist2.Count > 0)
             {
-                ptsTextPos = ptsTextPos.Distinct().ToList();
                 int a = 0;
-                foreach (var v in ptsTextPos.OrderByDescending(p => p.X).ThenBy(p => p.Y))
+                foreach (var v in ptsTextPos.Distinct().OrderByDescending(p => p.X).ThenBy(p => p.Y))
                 {
                     int idx = get_arrayindex(v.X, v.Y);
                     rlist.Add(rlist2[idx]);
@@ -279,9 +276,8 @@ namespace dradalix
             string msg = "";
             if (rlist2.Count > 0)
             {
-                ptsTextPos = ptsTextPos.Distinct().ToList();
                 int a = 0;
-                foreach (var v in ptsTextPos.OrderByDescending(p => p.Y))
+                foreach (var v in ptsTextPos.Distinct().OrderByDescending(p => p.Y))
                 {
                     int idx = get_arrayindex(v.X, v.Y);
                     rlist.Add(rlist2[idx]);
@@ -372,7 +368,7 @@ namespace dradalix
                             }
                             else
                             {
-                                var dbrefText = acTrans.GetObject(acSSObjId, OpenMode.ForWrite) as MText;
+                                var dbrefText = acTrans.GetObject(acSSObjId, OpenMode.ForRead) as MText;
                                 Point3d minPt = dbrefText.Bounds.Value.MinPoint;
                                 Point3d p = new Point3d(Convert.ToInt32(minPt.X), Convert.ToInt32(minPt.Y), 0);
                                 rlist2.Add(dbrefText.Text.Trim());
@@ -557,7 +553,7 @@ namespace dradalix
             }
             catch (System.Exception ex)
             {
-
+                UtilP.InfoMsg("error", ex.Message.ToString());
             }
 
             return get_sort();
@@ -657,7 +653,7 @@ namespace dradalix
                                     if (pl != null)
                                     {
                                         // Bounds is assumed present for a matched polyline. If it
-                                        // is missing, an exception goes to the catch and only the
+                                        // is missing, the catch shows the exception and only the
                                         // labels read so far are sorted.
                                         minpmain = ent.Bounds.Value.MinPoint;
                                         maxpmain = ent.Bounds.Value.MaxPoint;
@@ -707,7 +703,7 @@ namespace dradalix
             }
             catch (System.Exception ex)
             {
-
+                UtilP.InfoMsg("error", ex.Message.ToString());
             }
 
             return get_sort();

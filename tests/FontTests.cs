@@ -16,8 +16,8 @@ namespace dradalix.Tests
             return File.ReadAllLines(file);
         }
 
-        const string Texts = "TEXT at=0,0 h=5 text=IN1\nTEXT at=200,0 h=5 text=OUT\n";
-        const string TwoLines = "MTEXT at=0,30 h=5 width=50 text=L1\\PL2\n";
+        const string Texts = "TEXT layer=NO color=1 at=0,0 h=5 text=IN1\nTEXT at=200,0 h=5 text=OUT\n";
+        const string TwoLines = "MTEXT layer=NO color=1 at=0,30 h=5 width=50 text=L1\\PL2\n";
 
         [Fact]
         public void Font_restyles_texts_in_the_area_and_splits_the_mtext()
@@ -26,6 +26,8 @@ namespace dradalix.Tests
             Assert.DoesNotContain(saved, l => l.StartsWith("MTEXT"));
             Assert.Equal(new[] { "IN1", "L1", "L2" }, saved.Where(l => l.Contains("style=Gulim")).Select(l => l.Split('=').Last()).OrderBy(t => t));
             Assert.Contains(saved, l => l.Contains("style=Standard text=OUT"));
+            // the restyled texts keep their layer and colour
+            Assert.Equal(3, saved.Count(l => l.StartsWith("TEXT layer=NO color=1 ") && l.Contains("style=Gulim")));
         }
 
         [Fact]

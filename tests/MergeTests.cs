@@ -28,12 +28,14 @@ namespace dradalix.Tests
         {
             Cad.NewPluginFolder();
             string drawing = Path.Combine(Cad.Temp(), "b.dwg"), saved = drawing + ".out";
-            File.WriteAllText(drawing, "BLOCK name=B base=0,0\nLWPOLYLINE pts=0,0;10,0;10,5\nTEXT at=1,1 h=2 text=T\nEND\nINSERT block=B at=100,100 scale=2,2 rot=90\n");
-            Cad.Host(drawing, "EXP\n100,110\nSAVEAS " + saved);
+            // a circle, which does not explode, is selected with the block and stays as it is
+            File.WriteAllText(drawing, "BLOCK name=B base=0,0\nLWPOLYLINE pts=0,0;10,0;10,5\nTEXT at=1,1 h=2 text=T\nEND\nCIRCLE at=50,50 r=2\nINSERT block=B at=100,100 scale=2,2 rot=90\n");
+            Cad.Host(drawing, "EXP\n0,0 200,200\nSAVEAS " + saved);
             string[] model = File.ReadAllLines(saved).SkipWhile(l => !l.StartsWith("END")).Skip(1).ToArray();
-            Assert.Equal(2, model.Length);
-            Assert.Contains("pts=100,100;100,120;90,120", model[0]);
-            Assert.Contains("at=98,102 h=4 rot=90", model[1]);
+            Assert.Equal(3, model.Length);
+            Assert.StartsWith("CIRCLE", model[0]);
+            Assert.Contains("pts=100,100;100,120;90,120", model[1]);
+            Assert.Contains("at=98,102 h=4 rot=90", model[2]);
         }
 
         [Fact]

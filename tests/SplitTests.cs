@@ -31,11 +31,15 @@ namespace dradalix.Tests
         {
             Cad.NewPluginFolder();
             string folder = Cad.Temp(), drawing = Path.Combine(folder, "frames.dwg");
-            // a frame of another block is no frame like the template
-            File.WriteAllText(drawing, File.ReadAllText(Cad.Frames) + "BLOCK name=A2 base=0,0\nLWPOLYLINE closed=1 pts=0,0;594,0;594,420;0,420\nEND\nINSERT block=A2 at=1400,0\n");
-            Cad.Host(drawing, "apd DWG\n0,100\n-50,-50\n2100,500",
+            // a frame of another block is no frame like the template; the first frame gets a label on each layer at the
+            // place of another and one more elsewhere, and a last frame has no labels
+            File.WriteAllText(drawing, File.ReadAllText(Cad.Frames) + "BLOCK name=A2 base=0,0\nLWPOLYLINE closed=1 pts=0,0;594,0;594,420;0,420\nEND\nINSERT block=A2 at=1400,0\n"
+                + "TEXT layer=NO at=380,10 h=5 text=DUP\nTEXT layer=NO at=390,100 h=5 text=X\nTEXT layer=NAME at=260,10 h=5 text=DUP\nTEXT layer=NAME at=300,100 h=5 text=Y\n"
+                + "INSERT block=A3 layer=FRAME at=1500,-1000\n");
+            Run run = Cad.Host(drawing, "apd DWG\n0,100\n-50,-1050\n2100,500",
                 Cad.Dialog("txtFolder", folder, "txtCounter", "7", "cboNaming", 0, "txtNumberLayer", "NO", "txtNameLayer", "NAME"));
-            Assert.Equal(new[] { "7 A-101 PLAN-1.dwg", "7 A-102 PLAN-2.dwg", "7 A-103 PLAN-3.dwg" }, Written(folder));
+            Assert.Equal(new[] { "7 A-101X Y PLAN-1.dwg", "7 A-102 PLAN-2.dwg", "7 A-103 PLAN-3.dwg" }, Written(folder));
+            Assert.Contains("파일명을 만들수 없습니다.\n레이어명을 다시 확인 바랍니다.", run.Messages);
             string turned = Path.Combine(folder, "dwg", "7 A-103 PLAN-3.dwg");
             Assert.Single(Cad.Records(turned, "INSERT"));
             Assert.Equal(2, Cad.Records(turned, "TEXT").Length);

@@ -27,7 +27,8 @@ namespace dradalix.Tests
             string plugin = Cad.NewPluginFolder(), saved = plugin + "out.dwg";
             Cad.Help = "apd=3\n";
             Run run = Cad.Host(Cad.Frames, "dradalix\nSAVEAS " + saved);
-            Assert.Single(run.Output.Split('\n'), l => l == "_.cuiload " + plugin + "dradalix.cuix ");
+            // the path is quoted, and file dialogs come back on once the menu is loaded
+            Assert.Single(run.Output.Split('\n'), l => l == "_.cuiload \"" + plugin + "dradalix.cuix\" (setvar \"FILEDIA\" 1) ");
             Assert.Equal("yes", File.ReadAllText(plugin + "loadcuix.txt"));
             foreach (string layer in new[] { "ASLAYER", "ASLAYER2", "BLOCKSCAN", "BLOCKMAKE", "DEFPOINTS" })
                 Assert.Contains(Cad.Records(saved, "LAYER"), l => l.StartsWith("LAYER name=" + layer + " "));
@@ -79,7 +80,7 @@ namespace dradalix.Tests
         {
             string plugin = Cad.NewPluginFolder();
             Run run = Cad.Host(Cad.Frames, "ap_unmenu");
-            Assert.Contains("_.cuiunload \"" + plugin + "dradalix.cuix\" ", run.Output);
+            Assert.Contains("_.cuiunload \"" + plugin + "dradalix.cuix\" (setvar \"FILEDIA\" ", run.Output);
             Assert.Equal("", File.ReadAllText(plugin + "loadcuix.txt"));
         }
 
@@ -87,7 +88,7 @@ namespace dradalix.Tests
         public void Bml_loads_the_partial_menu_unless_loadcuix_says_yes()
         {
             string plugin = Cad.NewPluginFolder();
-            Run run = Cad.Host(Cad.Frames, "bml " + plugin + "\nap_unmenu\nbml " + plugin);
+            Run run = Cad.Host(Cad.Frames, "bml\nap_unmenu\nbml");
             Assert.Single(run.Output.Split('\n'), l => l == "LoadPartialMenu " + plugin + "dradalix.cuix");
             Assert.True(run.Output.IndexOf("LoadPartialMenu") > run.Output.IndexOf("_.cuiunload"));
         }
@@ -144,10 +145,10 @@ namespace dradalix.Tests
         }
 
         [Fact]
-        public void Mplot5_alone_plots_nothing_and_closes_its_progress_window()
+        public void Mplot5_alone_plots_nothing_and_closes_its_progress_window_each_time()
         {
             Cad.NewPluginFolder();
-            Run run = Cad.Host(Cad.Frames, "MPLOT5");
+            Run run = Cad.Host(Cad.Frames, "MPLOT5\nMPLOT5");
             Assert.DoesNotContain("\nPLOT\n", run.Output);
             Assert.Empty(run.Messages);
             Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is FmProgress && f.Visible);
