@@ -14,13 +14,13 @@ namespace dradalix.Tests
         public void Pdf_writes_one_sheet_a_frame_with_its_window_scale_and_turn()
         {
             Cad.NewPluginFolder();
-            string folder = Path.Combine(Cad.Temp(), "dwgs"), drawing = Path.Combine(Cad.Temp(), "frames.dwg");
+            string folder = Cad.Temp(), drawing = Path.Combine(folder, "frames.dwg");
             // a second frame on the first one's corner, then one more frame
             File.WriteAllText(drawing, File.ReadAllText(Cad.Frames) + "INSERT block=A3 layer=FRAME at=0,0\nINSERT block=A3 layer=FRAME at=0,-1000\n");
-            Run run = Cad.Host(drawing, "apd PDF\n0,100\n-50,-1050\n1400,500", Cad.Dialog("txtFolder", folder, "txtPrefix", "Pdwg", "txtMargin", "10"));
+            Run run = Cad.Host(drawing, "apd PDF\n0,100\n-50,-1050\n1400,500", Cad.Dialog("txtFolder", folder, "txtPrefix", "P", "txtMargin", "10"));
             Assert.Empty(run.Messages);
             string[] sheets = Directory.GetFiles(Path.Combine(folder, "pdf")).OrderBy(f => f).ToArray();
-            Assert.Equal(new[] { "Pdwg 001.pdf", "Pdwg 002.pdf", "Pdwg 003.pdf", "Pdwg 004.pdf" }, sheets.Select(Path.GetFileName));
+            Assert.Equal(new[] { "P 001.pdf", "P 002.pdf", "P 003.pdf", "P 004.pdf" }, sheets.Select(Path.GetFileName));
             string first = File.ReadAllText(sheets[0]), turned = File.ReadAllText(sheets[2]);
             Assert.Contains("DEVICE DWG To PDF.pc3", first);
             Assert.Contains("PAPER ISO A3 (420.00 x 297.00 mm)", first);
