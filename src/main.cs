@@ -156,7 +156,7 @@ namespace dradalix
         /// Shared by every command on this instance, so state set by one command remains for the
         /// next.
         /// </summary>
-        expoprt ex = new expoprt();
+        export ex = new export();
         Login login = new Login();
     }
 }

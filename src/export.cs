@@ -14,7 +14,7 @@ using ZwSoft.ZwCAD;
 
 namespace dradalix
 {
-    public class expoprt
+    public class export
     {
         int margin;
         double polywid = 0;
