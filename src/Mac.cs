@@ -37,7 +37,7 @@ namespace dradalix
             // SendARP updates num to the count of bytes actually written, so only that many are
             // formatted.
             string[] array2 = new string[(int)num];
-            for (int i = 0; i < (long)(ulong)num; i++)
+            for (int i = 0; i < num; i++)
             {
                 array2[i] = array[i].ToString("x2");
             }

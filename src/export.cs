@@ -92,7 +92,7 @@ namespace dradalix
         {
             // The plot mode is read from the ini file on every run. It is handed to lisp and
             // decides at the end whether PLOT5 receives the collected preview.
-            selectplot = Util.read_ini("PLOT", "PLOT", "API", 132, dbconn.ExePath + "Configinput.ini").ToString();
+            selectplot = Util.read_ini("PLOT", "PLOT", "API", 132, dbconn.ExePath + "Configinput.ini");
             try
             {
                 // Every per-run list is cleared here. The class instance is reused between
@@ -762,7 +762,7 @@ namespace dradalix
                                     // DEFPOINTS by set_PolyLayer.
                                     if (polytemp.ColorIndex == colorindex && polytemp.LineWeight == lineWeight)
                                     {
-                                        set_PolyLayer(db, polytemp as Polyline);
+                                        set_PolyLayer(db, polytemp);
                                         // Only the min corner is rounded. The max corner keeps its
                                         // fractions.
                                         ptsMin.Add(ConPoint3d(minp0));
@@ -782,7 +782,7 @@ namespace dradalix
                                         Point3d minp0 = acEnt.Bounds.Value.MinPoint;
                                         Point3d maxp0 = acEnt.Bounds.Value.MaxPoint;
                                         double mPolyLength = maxp0.X - minp0.X;
-                                        BlockReference ent = (BlockReference)acEnt as BlockReference;
+                                        BlockReference ent = (BlockReference)acEnt;
                                         if (ent != null)
                                         {
                                             BlockTableRecord btr2 = (BlockTableRecord)acTrans1.GetObject(ent.BlockTableRecord, OpenMode.ForRead);
@@ -823,7 +823,7 @@ namespace dradalix
                                     }
                                     else
                                     {
-                                        BlockReference ent = (BlockReference)acEnt as BlockReference;
+                                        BlockReference ent = (BlockReference)acEnt;
                                         // Blocks without bounds are used only when the name filter
                                         // matched directly and the orientation equals the
                                         // template's. Their extent is measured from the largest
@@ -1024,7 +1024,7 @@ namespace dradalix
                         // whole run stops in the catch below.
                         string tno = (Convert.ToInt32(fcnt) + cnt_).ToString();
                         //결과값 ======
-                        filename = folder + "dwg\\" + fname + " " + Util.PaddingLeftByZero(tno.ToString(), 3) + ".dwg";
+                        filename = folder + "dwg\\" + fname + " " + Util.PaddingLeftByZero(tno, 3) + ".dwg";
                     }
                     else if (cno.Equals("0"))
                     {
@@ -1215,12 +1215,12 @@ namespace dradalix
                             // scale is the recorded width over 420, rounded up.
                             if (Convert.ToInt32(ptsScale[kk]) > 1)
                             {
-                                do_wblock("br.Name", pter, maxp, seq, ptsScale[kk].ToString());
+                                do_wblock("br.Name", pter, maxp, seq, ptsScale[kk]);
                             }
                             else
                             {
                                 String asc = Convert.ToInt32(Math.Ceiling(Convert.ToInt32(ptsWidth[kk]) / 420d)).ToString();
-                                do_wblock("br.Name", pter, maxp, seq, asc.ToString());
+                                do_wblock("br.Name", pter, maxp, seq, asc);
                             }
 
                         }
@@ -1671,7 +1671,7 @@ namespace dradalix
                     {
                         if (slObj != null)
                         {
-                            ZwSoft.ZwCAD.DatabaseServices.DBText acEnt = (object)acTrans1.GetObject(slObj.ObjectId, OpenMode.ForWrite) as ZwSoft.ZwCAD.DatabaseServices.DBText;
+                            ZwSoft.ZwCAD.DatabaseServices.DBText acEnt = acTrans1.GetObject(slObj.ObjectId, OpenMode.ForWrite) as ZwSoft.ZwCAD.DatabaseServices.DBText;
                             if (acEnt != null)
                             {
                                 // Only the style is set; layer, color and the other properties stay.
@@ -1679,7 +1679,7 @@ namespace dradalix
                                 acEnt.TextStyleId = textStyleTable[fname];
                             }
 
-                            MText acEnt2 = (object)acTrans1.GetObject(slObj.ObjectId, OpenMode.ForWrite) as MText;
+                            MText acEnt2 = acTrans1.GetObject(slObj.ObjectId, OpenMode.ForWrite) as MText;
                             if (acEnt2 != null)
                             {
                                 BlockTableRecord currentSpace = (BlockTableRecord)acTrans1.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite);
@@ -2107,9 +2107,8 @@ namespace dradalix
 
                 // Add exploded objects to the database
                 BlockTableRecord btr = (BlockTableRecord)acTrans.GetObject(db.CurrentSpaceId, OpenMode.ForWrite);
-                foreach (Entity objId in explodedObjs)
+                foreach (Entity ent1 in explodedObjs)
                 {
-                    Entity ent1 = (Entity)objId;
                     btr.AppendEntity(ent1);
                     acTrans.AddNewlyCreatedDBObject(ent1, true);
                 }
@@ -2128,8 +2127,8 @@ namespace dradalix
         /// </summary>
         private string conMargin(double asch)
         {
-            double zz = (Convert.ToDouble(asch) * (Convert.ToDouble(margin) / 100));
-            double asch2 = Convert.ToDouble(asch) + zz;
+            double zz = (asch * (Convert.ToDouble(margin) / 100));
+            double asch2 = asch + zz;
             return String.Format("{0:0.00}", asch2);
         }
 

@@ -402,7 +402,7 @@ namespace dradalix
             rlist.Clear();
             rlist2.Clear();
             ptsTextPos.Clear();
-            double val = Util.DegreeToRadian(Convert.ToDouble(ang));
+            double val = Util.DegreeToRadian(ang);
             double werw_0 = maxfpmain.X - minfmain.X;
             double werh_0 = maxfpmain.Y - minfmain.Y;
             double wmax_0 = 0;
@@ -572,7 +572,7 @@ namespace dradalix
             rlist.Clear();
             rlist2.Clear();
             ptsTextPos.Clear();
-            double val = Util.DegreeToRadian(Convert.ToDouble(ang));
+            double val = Util.DegreeToRadian(ang);
             double werw_0 = maxfpmain.X - minfmain.X;
             double werh_0 = maxfpmain.Y - minfmain.Y;
             double wmax_0 = 0;
