@@ -41,7 +41,7 @@ namespace dradalix
 
         public List<string> pdfFiles = new List<string>();
         public List<string> pdfPreview = new List<string>();
-        public bool SetVariabe_CAD(string nm, short cnt)
+        public bool SetVariable_CAD(string nm, short cnt)
         {
             bool bRes = false;
 
@@ -93,7 +93,7 @@ namespace dradalix
 
                     Document doc = ZwSoft.ZwCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
 
-                    Object o1 = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("CMDECHO");
+                    Object cmdecho = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("CMDECHO");
 
                     string strFileNameNew_name = strFileNameNew.Replace(@"\", "/");
 
@@ -165,7 +165,7 @@ namespace dradalix
 
                     Util.DelaySystem(100);
                     bRes = true;
-                    str2 = "(setvar \"CMDECHO\" " + o1.ToString() + ")(princ) ";
+                    str2 = "(setvar \"CMDECHO\" " + cmdecho.ToString() + ")(princ) ";
                     doc.SendStringToExecute(str2, true, false, false);
                 }
                 catch (System.Exception ex)
@@ -204,7 +204,7 @@ namespace dradalix
 
                     Document doc = ZwSoft.ZwCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
 
-                    Object o1 = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("CMDECHO");
+                    Object cmdecho = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("CMDECHO");
 
                     string strFileNameNew_name = strFileNameNew.Replace(@"\", "/");
 
@@ -231,7 +231,7 @@ namespace dradalix
                              "\"" + strFileNameNew_name + "\" " +
                              "\"" + Save_changes + "\" " +
                              "\"" + Proceed_with_plot + "\")" +
-                             "(setvar \"CMDECHO\" " + o1.ToString() + ")(princ) "; //sends plot command to pdf with customisations list above
+                             "(setvar \"CMDECHO\" " + cmdecho.ToString() + ")(princ) "; //sends plot command to pdf with customisations list above
 
                     doc.SendStringToExecute(str2, false, false, false);
 
@@ -272,7 +272,7 @@ namespace dradalix
 
                 Document doc = ZwSoft.ZwCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
 
-                Object o1 = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("CMDECHO");
+                Object cmdecho = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("CMDECHO");
 
                 string strFileNameNew_name = strFileNameNew.Replace(@"\", "/");
 
@@ -297,7 +297,7 @@ namespace dradalix
                                 "\"" + strFileNameNew_name + "\" " +
                                 "\"" + Save_changes + "\" " +
                                 "\"" + Proceed_with_plot + "\") " +
-                                "(setvar \"CMDECHO\" " + o1.ToString() + ")(princ) "; //sends plot command to pdf with customisations list above
+                                "(setvar \"CMDECHO\" " + cmdecho.ToString() + ")(princ) "; //sends plot command to pdf with customisations list above
 
 
                 doc.SendStringToExecute(str2, false, false, false);
@@ -340,7 +340,7 @@ namespace dradalix
                     //create access variable to active drawing
                     Document doc = ZwSoft.ZwCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
 
-                    Object o1 = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("CMDECHO");
+                    Object cmdecho = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("CMDECHO");
 
                     string strFileNameNew_name = strFileNameNew.Replace(@"\", "/");
 
@@ -414,7 +414,7 @@ namespace dradalix
                     Util.DelaySystem(100);
                     bRes = true;
 
-                    str = "(setvar \"CMDECHO\" " + o1.ToString() + ")(princ) ";
+                    str = "(setvar \"CMDECHO\" " + cmdecho.ToString() + ")(princ) ";
                     doc.SendStringToExecute(str, true, false, false);
                 }
 
@@ -450,7 +450,7 @@ namespace dradalix
                 {
                     Document doc = ZwSoft.ZwCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
 
-                    Object o1 = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("CMDECHO");
+                    Object cmdecho = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("CMDECHO");
 
                     string strFileNameNew_name = strFileNameNew.Replace(@"\", "/");
 
@@ -483,7 +483,7 @@ namespace dradalix
                                 "\"" + plot_to_file + "\" " +
                                 "\"" + Save_changes + "\" " +
                                 "\"" + Proceed_with_plot + "\") " + //sends plot command with customisations list above
-                               "(setvar \"CMDECHO\" " + o1.ToString() + ")(princ) ";
+                               "(setvar \"CMDECHO\" " + cmdecho.ToString() + ")(princ) ";
                     }
                     else
                     {

@@ -24,25 +24,25 @@ namespace dradalix
         {
             // IPAddress.Parse throws on an empty or malformed string, which GetMacAddress catches
             // when no IPv4 address was found.
-            IPAddress iPAddress = IPAddress.Parse(IPAddr);
-            byte[] array = new byte[6];
-            uint num = (uint)array.Length;
+            IPAddress ip = IPAddress.Parse(IPAddr);
+            byte[] macAddr = new byte[6];
+            uint macAddrLen = (uint)macAddr.Length;
             // IPAddress.Address holds the IPv4 value as an int in network byte order, which is
             // what SendARP expects; any nonzero return is treated as failure.
-            if (SendARP((int)iPAddress.Address, 0, array, ref num) != 0)
+            if (SendARP((int)ip.Address, 0, macAddr, ref macAddrLen) != 0)
             {
                 throw new Exception("ARP command failed");
             }
 
-            // SendARP updates num to the count of bytes actually written, so only that many are
-            // formatted.
-            string[] array2 = new string[(int)num];
-            for (int i = 0; i < num; i++)
+            // SendARP updates macAddrLen to the count of bytes actually written, so only that many
+            // are formatted.
+            string[] hexPairs = new string[(int)macAddrLen];
+            for (int i = 0; i < macAddrLen; i++)
             {
-                array2[i] = array[i].ToString("x2");
+                hexPairs[i] = macAddr[i].ToString("x2");
             }
 
-            return string.Join(":", array2);
+            return string.Join(":", hexPairs);
         }
 
         public static string GetMacAddress3()

@@ -57,7 +57,7 @@ namespace dradalix
         {
             // Passed as the scale argument, but a non-FIT entry overwrites it and the FIT path
             // never reads it.
-            var eps15 = 30.0;
+            var scale = 30.0;
             doc = ZwSoft.ZwCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             db = doc.Database;
             ed = doc.Editor;
@@ -77,15 +77,15 @@ namespace dradalix
                         var current = layoutManager.CurrentLayout;
                         ObjectId Id = layoutManager.GetLayoutId(current);
                         acLayout = acTrans.GetObject(Id, OpenMode.ForRead) as Layout;
-                        SetPlotSettingsAndPrint("DWG to PDF.pc3", acLayout, eps15);
+                        SetPlotSettingsAndPrint("DWG to PDF.pc3", acLayout, scale);
                         acTrans.Commit();
                     }
                 }
             }
-            catch (System.Exception ep4)
+            catch (System.Exception ex)
             {
                 if (form2 != null) form2.Close();
-                Util.InfoMsg("알림=>", "Exception: " + ep4.Message);
+                Util.InfoMsg("알림=>", "Exception: " + ex.Message);
             }
         }
 

@@ -1495,7 +1495,7 @@ namespace dradalix
             List<Point3d> ptsMin2 = new List<Point3d>();
             List<Point3d> ptsMax2 = new List<Point3d>();
             ZwSoft.ZwCAD.Geometry.Point3d pt = select_wblock_pickpoint();
-            int xgab = 1000;
+            int xgap = 1000;
             double xadd = 0;
             for (int i = 0; i < 100; i++)
             {
@@ -1520,7 +1520,7 @@ namespace dradalix
                     // Each next block starts after the previous width plus a gap of 1000. For
                     // example, widths of 420 and 594 from x=0 place the second at x=1420 and the
                     // third at x=3014.
-                    xadd = xadd + Math.Abs(pmax.X - pmin.X) + xgab;
+                    xadd = xadd + Math.Abs(pmax.X - pmin.X) + xgap;
                 }
                 else
                 {
@@ -1558,8 +1558,8 @@ namespace dradalix
                     {
                         try
                         {
-                            Point3d test11 = new Point3d(lx, ly, 0);
-                            var vec = test11.GetVectorTo(new Point3d(lx + pip.X - minx, ly + pip.Y - miny, 0));
+                            Point3d basePt = new Point3d(lx, ly, 0);
+                            var vec = basePt.GetVectorTo(new Point3d(lx + pip.X - minx, ly + pip.Y - miny, 0));
                             acEnt.TransformBy(Matrix3d.Displacement(vec));
                         }
                         catch
@@ -1571,7 +1571,7 @@ namespace dradalix
 
             }
         }
-        #region Bpanp
+        #region font, frame bounds
         /// <summary>
         /// Shows the dialog. Its first field chooses between restyling texts in an area ("font")
         /// and replacing the font of every text style (anything else). Its second field is the
@@ -1922,7 +1922,7 @@ namespace dradalix
                 int no = 1;
                 using (Transaction acTrans1 = db.TransactionManager.StartTransaction())
                 {
-                    double maxxxx = 0;
+                    double blockWidth = 0;
 
                     if (System.IO.Directory.Exists(folder))
                     {
@@ -1946,11 +1946,11 @@ namespace dradalix
                                 {
                                     acTrans1.Dispose();
                                     pt = new Point3d(xx1, yy1, 0);
-                                    Util.InsertBlock6(pt, fullpath, bname2, 0, ref maxxxx, 0, "1", "1", "");
+                                    Util.InsertBlock6(pt, fullpath, bname2, 0, ref blockWidth, 0, "1", "1", "");
 
-                                    // maxxxx is filled by InsertBlock6 and is treated as the
+                                    // blockWidth is filled by InsertBlock6 and is treated as the
                                     // inserted width. The next file starts 100 units to its right.
-                                    xx1 = xx1 + maxxxx + 100;
+                                    xx1 = xx1 + blockWidth + 100;
                                     if (dir.GetFiles().Count(f => f.Extension.ToLower().CompareTo(".dwg") == 0) == no)
                                     {
                                         ExplodeEntities();
