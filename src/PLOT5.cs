@@ -64,7 +64,6 @@ namespace dradalix
             DocumentName = doc.Name;
             // Plots nothing when pdfPreview is empty, although the progress form is still shown
             // and closed.
-            var ccc = pdfPreview.Count();
             try
             {
                 // The document lock and transaction wrap the whole batch, so every zoom and plot
@@ -116,7 +115,6 @@ namespace dradalix
 
                         var layoutname = regions[3];
                         var hv = regions[4];
-                        var bl = regions[5];
 
                         form2.InitProgressBar1(i + 1, (i + 1).ToString() + " / " + pdfPreview.Count.ToString());                       
                         form2.Update();
@@ -162,9 +160,6 @@ namespace dradalix
                         // RefreshLists must follow the device change so media and style lists
                         // match the new device.
                         psv.RefreshLists(plot_settings);
-                        
-                        
-                        var style = psv.GetPlotStyleSheetList();
 
                         if (string.IsNullOrEmpty(media_name))
                             throw new System.Exception("Paper format not found");
@@ -183,11 +178,9 @@ namespace dradalix
                             scale = Convert.ToDouble(psize[1]);
 
                             psv.SetUseStandardScale(plot_settings, false);
-                            psv.SetCustomPrintScale(plot_settings, new CustomScale(1, 1 * scale));
+                            psv.SetCustomPrintScale(plot_settings, new CustomScale(1, scale));
 
                             psv.SetPlotCentered(plot_settings, true);
-
-                            var margins1 = plot_settings.PlotPaperMargins;
                         }
 
                         // Direct printing and file output use opposite rotations for the same "L"
@@ -276,7 +269,6 @@ namespace dradalix
                         psv.SetPlotConfigurationName(plot_settings, devname, media_name);
                         psv.SetCurrentStyleSheet(plot_settings, stylecb);
                          psv.RefreshLists(plot_settings);
-                        var style = psv.GetPlotStyleSheetList();
 
                         if (string.IsNullOrEmpty(media_name))
                             throw new System.Exception("Paper format not found");
@@ -293,11 +285,9 @@ namespace dradalix
                             scale = Convert.ToDouble(psize[1]);
 
                             psv.SetUseStandardScale(plot_settings, false);
-                            psv.SetCustomPrintScale(plot_settings, new CustomScale(1, 1 * scale));
+                            psv.SetCustomPrintScale(plot_settings, new CustomScale(1, scale));
 
                             psv.SetPlotCentered(plot_settings, true);
-
-                            var margins1 = plot_settings.PlotPaperMargins;
                         }
 
                         if (IsPrint)
