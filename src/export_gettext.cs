@@ -127,10 +127,8 @@ namespace dradalix
                 // just labels fully inside it.
                 acSSPrompt = acadEditor.SelectCrossingPolygon(pts, filter2);
 
-                int aa = 0;
                 if (acSSPrompt.Status == PromptStatus.OK)
                 {
-                    int count = acSSPrompt.Value.GetObjectIds().Count();
                     using (mdiActiveDocument.LockDocument())
                     {
                         using (Transaction acTrans = workingDatabase.TransactionManager.StartTransaction())
@@ -150,7 +148,6 @@ namespace dradalix
                                     Point3d p = new Point3d(Convert.ToInt32(minPt.X), Convert.ToInt32(minPt.Y), 0);
                                     rlist2.Add(dbrefText.TextString.Trim());
                                     ptsTextPos.Add(p);
-                                    aa++;
                                 }
                                 else
                                 {
@@ -161,7 +158,6 @@ namespace dradalix
                                     // codes that Contents carries.
                                     rlist2.Add(dbrefText.Text.Trim());
                                     ptsTextPos.Add(p);
-                                    aa++;
                                 }
                             }
                         }
@@ -212,14 +208,12 @@ namespace dradalix
             {
                 // Distinct merges labels that share a rounded position into a single position
                 // entry. The lookup below searches the full list, which pairs with rlist2.
-                int a = 0;
                 // Y runs downward first, so the top row comes first. Within a row that shares an
                 // exact rounded Y, labels go left to right.
                 foreach (var v in ptsTextPos.Distinct().OrderByDescending(p => p.Y).ThenBy(p => p.X))
                 {
                     int idx = get_arrayindex(v.X, v.Y);
                     rlist.Add(rlist2[idx]);
-                    a++;
                 }
                 for (int i = 0; i < rlist.Count; i++)
                 {
@@ -234,14 +228,12 @@ namespace dradalix
             string msg = "";
             if (rlist2.Count > 0)
             {
-                int a = 0;
                 // Only X is used, so labels in the same column come out in the order the sort
                 // meets them, whatever their height.
                 foreach (var v in ptsTextPos.Distinct().OrderBy(p => p.X))
                 {
                     int idx = get_arrayindex(v.X, v.Y);
                     rlist.Add(rlist2[idx]);
-                    a++;
                 }
                 for (int i = 0; i < rlist.Count; i++)
                 {
@@ -256,12 +248,10 @@ namespace dradalix
             string msg = "";
             if (rlist2.Count > 0)
             {
-                int a = 0;
                 foreach (var v in ptsTextPos.Distinct().OrderByDescending(p => p.X).ThenBy(p => p.Y))
                 {
                     int idx = get_arrayindex(v.X, v.Y);
                     rlist.Add(rlist2[idx]);
-                    a++;
                 }
                 for (int i = 0; i < rlist.Count; i++)
                 {
@@ -276,12 +266,10 @@ namespace dradalix
             string msg = "";
             if (rlist2.Count > 0)
             {
-                int a = 0;
                 foreach (var v in ptsTextPos.Distinct().OrderByDescending(p => p.Y))
                 {
                     int idx = get_arrayindex(v.X, v.Y);
                     rlist.Add(rlist2[idx]);
-                    a++;
                 }
                 for (int i = 0; i < rlist.Count; i++)
                 {
@@ -341,12 +329,6 @@ namespace dradalix
             var filter2 = new SelectionFilter(filterList2);
             PromptSelectionResult acSSPrompt = null;
             acSSPrompt = ed.SelectCrossingPolygon(p5, filter2);
-            // Value is null when nothing was selected, so the count is guarded. The status check
-            // below still decides whether anything is read.
-            int count = acSSPrompt.Value != null ? acSSPrompt.Value.GetObjectIds().Count() : 0;
-            int aa = 0;
-            List<string> removelist = new List<string>();
-            removelist.Clear();
             if (acSSPrompt.Status == PromptStatus.OK)
             {
 
@@ -364,7 +346,6 @@ namespace dradalix
                                 Point3d p = new Point3d(Convert.ToInt32(minPt.X), Convert.ToInt32(minPt.Y), 0);
                                 rlist2.Add(dbrefText.TextString.Trim());
                                 ptsTextPos.Add(p);
-                                aa++;
                             }
                             else
                             {
@@ -373,7 +354,6 @@ namespace dradalix
                                 Point3d p = new Point3d(Convert.ToInt32(minPt.X), Convert.ToInt32(minPt.Y), 0);
                                 rlist2.Add(dbrefText.Text.Trim());
                                 ptsTextPos.Add(p);
-                                aa++;
                             }
                         }
                     }
@@ -439,13 +419,6 @@ namespace dradalix
                 pickedP02 = new Point3d(minpmain.X + X31, minpmain.Y + Y31, 0);
             }
 
-            Point3d p1 = new Point3d(0, 0, 0);
-            Point3d p2 = new Point3d(0, 0, 0);
-            Point3d p3 = new Point3d(0, 0, 0);
-            Point3d p4 = new Point3d(0, 0, 0);
-
-            UtilP.Convert_MinMax(pickedP01, pickedP02, 1, ref p1, ref p2);//2차원 좌표로
-
             TypedValue[] filterList2 = new TypedValue[1];
             filterList2.SetValue(new TypedValue((int)DxfCode.Start, "INSERT,TEXT,MTEXT"), 0);
             var filter2 = new SelectionFilter(filterList2);
@@ -457,8 +430,6 @@ namespace dradalix
             {
                 if (acSSPrompt.Status == PromptStatus.OK)
                 {
-                    int count = acSSPrompt.Value.GetObjectIds().Count();
-
                     using (doc.LockDocument())
                     {
                         using (Transaction acTrans = db.TransactionManager.StartTransaction())
@@ -470,8 +441,6 @@ namespace dradalix
                                 var br = ent as BlockReference;
                                 if (br != null)
                                 {
-                                    var btr = (BlockTableRecord)acTrans.GetObject(br.BlockTableRecord, OpenMode.ForRead);
-
                                     if (br.Bounds.HasValue)
                                     {
                                         if(br.Name.Equals(bname))
@@ -483,16 +452,12 @@ namespace dradalix
 
                                 if (isfind == true)
                                 {
-                                    Matrix3d mat = Matrix3d.Rotation(val, Vector3d.ZAxis, Point3d.Origin);
-                                    // Only this matrix is applied: a rotation by ang about
-                                    // pickedP02. The line above has no effect.
-                                    mat = Matrix3d.Rotation(val, Vector3d.ZAxis, pickedP02);
+                                    Matrix3d mat = Matrix3d.Rotation(val, Vector3d.ZAxis, pickedP02);
                                     ent.TransformBy(mat);
                                     //다시 가져오기;   
                                     var br2 = ent as BlockReference;
                                     if (br2 != null)
                                     {
-                                        var btr2 = (BlockTableRecord)acTrans.GetObject(br2.BlockTableRecord, OpenMode.ForRead);
                                         if (br2.Bounds.HasValue)
                                         {
                                             // The window corners are replaced by the rotated
@@ -515,23 +480,19 @@ namespace dradalix
                                 // is skipped, and the INSERT is read only for its bounds.
                                 if (acSSObjId.ObjectClass.DxfName == "TEXT")
                                 {
-                                    var p = acTrans.GetObject(acSSObjId, OpenMode.ForRead) as DBText;
-                                    Matrix3d mat = Matrix3d.Rotation(val, Vector3d.ZAxis, Point3d.Origin);
-                                    mat = Matrix3d.Rotation(val, Vector3d.ZAxis, pickedP02);
+                                    Matrix3d mat = Matrix3d.Rotation(val, Vector3d.ZAxis, pickedP02);
                                     ent.TransformBy(mat);
-                                    var br = ent as DBText;
-                                    if (br.Bounds.HasValue)
+                                    var dbText = ent as DBText;
+                                    if (dbText.Bounds.HasValue)
                                     {
-                                        Point3d minPt = br.Bounds.Value.MinPoint;
-                                        Point3d maxPt = br.Bounds.Value.MaxPoint;
+                                        Point3d minPt = dbText.Bounds.Value.MinPoint;
                                         // The test uses the lower-left corner only, and needs X21
                                         // ≤ X31 and Y21 ≤ Y31. Labels that stick out to the right
                                         // or above still count.
                                         if (minPt.X >= minpmain.X+X21 && minPt.X <= (minpmain.X+X31) && minPt.Y >= (minpmain.Y+Y21) && minPt.Y <= (minpmain.Y+Y31))
                                         {
-                                            minPt = br.Bounds.Value.MinPoint;
                                             Point3d pp = new Point3d(Convert.ToInt32(minPt.X), Convert.ToInt32(minPt.Y), 0);
-                                            rlist2.Add(br.TextString.Trim());
+                                            rlist2.Add(dbText.TextString.Trim());
                                             ptsTextPos.Add(pp);
                                         }
 
@@ -547,7 +508,6 @@ namespace dradalix
                         }
 
                     }
-                    count = ptsTextPos.Count();
                 }
 
             }
@@ -604,13 +564,6 @@ namespace dradalix
                 pickedP02 = new Point3d(minpmain.X + X31, minpmain.Y + Y31, 0);
             }
 
-            Point3d p1 = new Point3d(0, 0, 0);
-            Point3d p2 = new Point3d(0, 0, 0);
-            Point3d p3 = new Point3d(0, 0, 0);
-            Point3d p4 = new Point3d(0, 0, 0);
-
-            UtilP.Convert_MinMax(pickedP01, pickedP02, 1, ref p1, ref p2);//2차원 좌표로
-
             TypedValue[] filterList2 = new TypedValue[1];
             filterList2.SetValue(new TypedValue((int)DxfCode.Start, "LWPOLYLINE,TEXT,MTEXT"), 0);
             var filter2 = new SelectionFilter(filterList2);
@@ -620,8 +573,6 @@ namespace dradalix
             {
                 if (acSSPrompt.Status == PromptStatus.OK)
                 {
-                    int count = acSSPrompt.Value.GetObjectIds().Count();
-
                     using (doc.LockDocument())
                     {
                         using (Transaction acTrans = db.TransactionManager.StartTransaction())
@@ -646,8 +597,7 @@ namespace dradalix
                                 if (isfind == true)
                                 {
                                     // Lay matrix quay, input goc quay voi unit la radian
-                                    Matrix3d mat = Matrix3d.Rotation(val, Vector3d.ZAxis, Point3d.Origin);
-                                    mat = Matrix3d.Rotation(val, Vector3d.ZAxis, pickedP02);
+                                    Matrix3d mat = Matrix3d.Rotation(val, Vector3d.ZAxis, pickedP02);
                                     ent.TransformBy(mat);
                                     //다시 가져오기;   
                                     if (pl != null)
@@ -668,21 +618,17 @@ namespace dradalix
                                 var ent = acTrans.GetObject(acSSObjId, OpenMode.ForWrite) as Entity;
                                 if (acSSObjId.ObjectClass.DxfName == "TEXT")
                                 {
-                                    var p = acTrans.GetObject(acSSObjId, OpenMode.ForRead) as DBText;
-                                    Matrix3d mat = Matrix3d.Rotation(val, Vector3d.ZAxis, Point3d.Origin);
-                                    mat = Matrix3d.Rotation(val, Vector3d.ZAxis, pickedP02);
+                                    Matrix3d mat = Matrix3d.Rotation(val, Vector3d.ZAxis, pickedP02);
                                     ent.TransformBy(mat);
-                                    var br = ent as DBText;
-                                    if (br.Bounds.HasValue)
+                                    var dbText = ent as DBText;
+                                    if (dbText.Bounds.HasValue)
                                     {
-                                        Point3d minPt = br.Bounds.Value.MinPoint;
-                                        Point3d maxPt = br.Bounds.Value.MaxPoint;
+                                        Point3d minPt = dbText.Bounds.Value.MinPoint;
                                         if (minPt.X >= minpmain.X + X21 && minPt.X <= (minpmain.X + X31) 
                                             && minPt.Y >= (minpmain.Y + Y21) && minPt.Y <= (minpmain.Y + Y31))
                                         {
-                                            minPt = br.Bounds.Value.MinPoint;
                                             Point3d pp = new Point3d(Convert.ToInt32(minPt.X), Convert.ToInt32(minPt.Y), 0);
-                                            rlist2.Add(br.TextString.Trim());
+                                            rlist2.Add(dbText.TextString.Trim());
                                             ptsTextPos.Add(pp);
                                         }
 
@@ -697,7 +643,6 @@ namespace dradalix
                         }
 
                     }
-                    count = ptsTextPos.Count();
                 }
 
             }
