@@ -213,7 +213,7 @@ namespace dradalix
                     }
                 }
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
                 form2.Close();
                 SetPlotSettingsAndPrint_single(plotter_name, layout, scale, copy_count, i);

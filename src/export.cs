@@ -233,7 +233,6 @@ namespace dradalix
                             }
 
                             BlockTableRecord btr = (BlockTableRecord)acTrans1.GetObject(acBlkTbl[BlockTableRecord.ModelSpace], ZwSoft.ZwCAD.DatabaseServices.OpenMode.ForRead);
-                            int seqend = 1;
                             foreach (ZwSoft.ZwCAD.EditorInput.SelectedObject slObj in selSet)
                             {
                                 if (slObj != null)
@@ -292,7 +291,6 @@ namespace dradalix
                                                         {
                                                             minp1 = acEnt.Bounds.Value.MinPoint;
                                                             maxp1 = acEnt.Bounds.Value.MaxPoint;
-                                                            string xfnm = xdb.Filename;
                                                             FilterSelectionSet(ent.Name, addvalue);
                                                             continue;
                                                         }
@@ -311,7 +309,6 @@ namespace dradalix
                                                 {
                                                     FilterSelectionSet(ent.Name, addvalue);
                                                 }
-                                                seqend = seqend + 1;
                                             }
                                             else
                                             {
@@ -415,7 +412,6 @@ namespace dradalix
                             SelectionSet selSet2 = res.Value;
                             BlockTableRecord btr = (BlockTableRecord)acTrans1.GetObject(acBlkTbl[BlockTableRecord.ModelSpace],
                                                     ZwSoft.ZwCAD.DatabaseServices.OpenMode.ForRead);
-                            int seqend = 1;
                             foreach (ZwSoft.ZwCAD.EditorInput.SelectedObject slObj in selSet2)
                             {
                                 if (slObj != null)
@@ -479,7 +475,6 @@ namespace dradalix
                                                             Y21t = minp11t.Y - minp1.Y;
                                                             X31t = maxp11t.X - minp1.X;
                                                             Y31t = maxp11t.Y - minp1.Y;
-                                                            string xfnm = xdb.Filename;
                                                             FilterSelectionSet(ent.Name, addvalue);
                                                             continue;
                                                         }
@@ -506,7 +501,6 @@ namespace dradalix
                                                 {
                                                     FilterSelectionSet(ent.Name, addvalue);
                                                 }
-                                                seqend = seqend + 1;
                                             }
                                             else
                                             {
@@ -597,7 +591,6 @@ namespace dradalix
                 string msg2 = "\n" + ss + "영역의 종료점";
 
 
-                ObjectIdCollection FilterColl = new ObjectIdCollection();
                 Document doc = Application.DocumentManager.MdiActiveDocument;
                 Database db = doc.Database;
                 Editor ed = doc.Editor;
@@ -640,7 +633,6 @@ namespace dradalix
                     }
                     else
                     {
-                        var opts = new PromptSelectionOptions();
                         var filterList = new[]
                                 {
                                 new TypedValue((int)DxfCode.Start,"INSERT,POLYLINE,LWPOLYLINE"),
@@ -745,7 +737,6 @@ namespace dradalix
                                 // The entity is opened for write because set_PolyLayer may change
                                 // it further down.
                                 Entity acEnt = acTrans1.GetObject(acObjId, OpenMode.ForWrite) as Entity;
-                                FilterColl.Add(acObjId);
                                 polytemp = acEnt as Polyline;
                                 if (polytemp != null)
                                 {
@@ -785,7 +776,6 @@ namespace dradalix
                                         BlockReference ent = (BlockReference)acEnt;
                                         if (ent != null)
                                         {
-                                            BlockTableRecord btr2 = (BlockTableRecord)acTrans1.GetObject(ent.BlockTableRecord, OpenMode.ForRead);
                                             if (acEnt.Bounds.HasValue)
                                             {
                                                 // A bounded block is kept only when its name equals
@@ -974,7 +964,6 @@ namespace dradalix
             try
             {
 
-                ObjectIdCollection FilterColl = new ObjectIdCollection();
 
                 string filenm1 = "";
                 string filenm2 = "";
@@ -1272,10 +1261,7 @@ namespace dradalix
                             // queued.
                             if (seq == ptsMinDistinct.Count - 1)
                             {
-                                for (int i = 0; i < 1; i++)
-                                {
-                                    lisp.OpenPDF_do_Last3();
-                                }
+                                lisp.OpenPDF_do_Last3();
                             }
                         }
 
@@ -1441,13 +1427,9 @@ namespace dradalix
                 Database db = doc.Database;
                 Editor ed = doc.Editor;
 
-                var options = new PromptEntityOptions("\n ");
                 BlockReference pres2 = null;
                 using (Transaction acTrans1 = db.TransactionManager.StartTransaction())
                 {
-                    Database db2 = Application.DocumentManager.MdiActiveDocument.Database;
-                    var PPtOp2 = new PromptPointOptions("");
-                    Point3d minp1 = new Point3d(0, 0, 0);
                     PromptEntityOptions PEOp = new PromptEntityOptions("\n 폼 블럭 선택하세요!");
                     // All classes are cleared and BlockReference is re-added as an exact match, so
                     // only block references can be picked.
@@ -1471,12 +1453,10 @@ namespace dradalix
                 Database db = doc.Database;
                 Editor ed = doc.Editor;
 
-                var options = new PromptEntityOptions("\n ");
                 Point3d pres2 = new Point3d(0, 0, 0);
                 using (Transaction acTrans1 = db.TransactionManager.StartTransaction())
                 {
                     Document doc2 = Application.DocumentManager.MdiActiveDocument;
-                    Database db2 = doc2.Database;
                     var PEOp = new PromptPointOptions("");
                     PEOp.Message = "\n 삽입할 포인트 클릭 ";
                     var rez = doc2.Editor.GetPoint(PEOp);
@@ -1492,8 +1472,6 @@ namespace dradalix
                 return pres2;
             }
 
-            List<Point3d> ptsMin2 = new List<Point3d>();
-            List<Point3d> ptsMax2 = new List<Point3d>();
             ZwSoft.ZwCAD.Geometry.Point3d pt = select_wblock_pickpoint();
             int xgap = 1000;
             double xadd = 0;
@@ -1537,14 +1515,9 @@ namespace dradalix
         {
             Document doc = Application.DocumentManager.MdiActiveDocument;
             if (prRes.Status != PromptStatus.OK) return;
-            ObjectIdCollection FilterColl = new ObjectIdCollection();
             ZwSoft.ZwCAD.DatabaseServices.ObjectId[] ids = prRes.Value.GetObjectIds();
-            double minx = 0;
-            double miny = 0;
-            minx = min.X;
-            miny = min.Y;
-            double maxx = max.X;
-            double maxy = max.Y;
+            double minx = min.X;
+            double miny = min.Y;
             double lx = 0;
             double ly = 0;
 
@@ -1641,8 +1614,6 @@ namespace dradalix
             SelectionFilter filter1 = new SelectionFilter(filterList);
             PromptSelectionResult pres2 = null;
             pres2 = ed.SelectCrossingPolygon(acPts3, filter1);
-
-            int cnt = pres2.Value?.GetObjectIds().Count() ?? 0;
             if (pres2.Status == PromptStatus.OK)
             {
                 using (Transaction acTrans1 = db.TransactionManager.StartTransaction())
@@ -1716,11 +1687,10 @@ namespace dradalix
         }
         /// <summary>
         /// Replaces the typeface of every text style with fname, keeping each style's character set
-        /// and pitch and turning bold and italic off. msg is built but not shown.
+        /// and pitch and turning bold and italic off.
         /// </summary>
         public static void FilterSelectionSet_style(string fname, int addvalue)
         {
-            string msg = "";
             Document acDoc = Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             using (Transaction acTrans = acCurDb.TransactionManager.StartTransaction())
@@ -1734,8 +1704,6 @@ namespace dradalix
 
                     TextStyleTableRecord TextStyleTblRcd =
                     (TextStyleTableRecord)acTrans.GetObject(acObjId, OpenMode.ForWrite);
-                    msg += string.Format("\nName: {0}",
-                    TextStyleTblRcd.Name);
                     ZwSoft.ZwCAD.GraphicsInterface.FontDescriptor f1 = TextStyleTblRcd.Font;
                     ZwSoft.ZwCAD.GraphicsInterface.FontDescriptor f2 = new ZwSoft.ZwCAD.GraphicsInterface.FontDescriptor(fname, false, false, f1.CharacterSet, f1.PitchAndFamily);
                     TextStyleTblRcd.Font = f2;
@@ -1744,7 +1712,6 @@ namespace dradalix
                 acDoc.Editor.Regen();
                 acTrans.Commit();
             }
-            msg = msg + "end";
         }
 
         /// <summary>
@@ -1882,10 +1849,6 @@ namespace dradalix
             {
                 string[] selstr = tag1.Split(new string[] { ";" }, System.StringSplitOptions.None);
                 string folder = "c:\\1\\";
-                string work = selstr[0];
-                string plotname = selstr[1];
-                string papersize = selstr[2];
-                string stylectb = selstr[3];
                 folder = selstr[4];
                 fname = selstr[5];
                 fcnt = selstr[6];
@@ -1934,9 +1897,7 @@ namespace dradalix
                         {
                             if (file.Extension.ToLower().CompareTo(".dwg") == 0)
                             {
-                                string OrignFilePath = file.Name.Substring(0, file.Name.Length - 4);
                                 string fullpath = file.FullName;
-                                string fileName = Path.GetFileNameWithoutExtension(fullpath);
                                 //파일에서 블럭추출 
                                 string dt = DateTime.Now.ToString("yyyyMMddHHmmss");
                                 // Block names combine the current second and a 3-digit counter, so
@@ -2008,7 +1969,6 @@ namespace dradalix
 
                 if (pres2.Status == PromptStatus.OK)
                 {
-                    int cnt = pres2.Value.GetObjectIds().Count();
                     using (doc.LockDocument())
                     {
                         using (Transaction acTrans1 = db.TransactionManager.StartTransaction())
@@ -2020,12 +1980,10 @@ namespace dradalix
                                 {
                                     ZwSoft.ZwCAD.Geometry.Point3d minp0 = acEnt.Bounds.Value.MinPoint;
                                     ZwSoft.ZwCAD.Geometry.Point3d maxp0 = acEnt.Bounds.Value.MaxPoint;
-                                    double mPolyLength = maxp0.X - minp0.X;
                                     BlockReference acBlock_ = acEnt as BlockReference;
                                     if (acBlock_ != null)
                                     {
                                         DBObjectCollection acDBObjColl = new DBObjectCollection();
-                                        BlockTableRecord btr2 = (BlockTableRecord)acTrans1.GetObject(acBlock_.BlockTableRecord, OpenMode.ForRead);
                                         acBlock_.Explode(acDBObjColl);
                                     }
 
