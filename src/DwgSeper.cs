@@ -70,7 +70,7 @@ namespace dradalix
                         Util.DelaySystem(100);
                         // The path uses forward slashes for the same LISP escaping reason as in
                         // OpenDrawing_do.
-                        string st = strFileNameNew.Replace("\\", "/");
+                        string st = strFileNameNew.Replace(pthSep, lspSep);
                         string cmd1 = @"(setvar ""LTSCALE"" " + lt_scale_ + ")" +
                             @"(setvar ""CMDECHO"" 0)" +
                             @"(command ""_.SAVEAS"" """" """ + st + @""")" +
@@ -131,7 +131,7 @@ namespace dradalix
                     doc.CloseAndSave(strFileNameNew);
                     var CMDECHO = Application.GetSystemVariable("CMDECHO");
                     Util.DelaySystem(100);
-                    string st = strFileNameNew.Replace("\\", "/");
+                    string st = strFileNameNew.Replace(pthSep, lspSep);
                     Util.DelaySystem(100);
                     result = true;
 
@@ -175,7 +175,7 @@ namespace dradalix
                     Util.DelaySystem(100);
                     // LISP treats backslash as an escape character inside strings, so the path is
                     // passed with forward slashes.
-                    string st = strFileNameNew.Replace("\\", "/");
+                    string st = strFileNameNew.Replace(pthSep, lspSep);
                     string strCadVer = DwgVersion.AC1027.ToString();
                     // DwgVersion.AC1027.ToString() yields "AC1027", so this test never matches and
                     // the SAVEAS format argument is always "2013".

@@ -95,7 +95,7 @@ namespace dradalix
 
                     Object cmdecho = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("CMDECHO");
 
-                    string strFileNameNew_name = strFileNameNew.Replace(@"\", "/");
+                    string strFileNameNew_name = strFileNameNew.Replace(pthSep, lspSep);
 
                     string str2 = "";
 
@@ -206,7 +206,7 @@ namespace dradalix
 
                     Object cmdecho = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("CMDECHO");
 
-                    string strFileNameNew_name = strFileNameNew.Replace(@"\", "/");
+                    string strFileNameNew_name = strFileNameNew.Replace(pthSep, lspSep);
 
                     string str2 = "";
 
@@ -274,7 +274,7 @@ namespace dradalix
 
                 Object cmdecho = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("CMDECHO");
 
-                string strFileNameNew_name = strFileNameNew.Replace(@"\", "/");
+                string strFileNameNew_name = strFileNameNew.Replace(pthSep, lspSep);
 
                 string str2 = "(setvar \"CMDECHO\" 0) (setvar \"LTSCALE\" " + lt_scale_ + ") " +
                               "(command \"-PLOT\" " +
@@ -342,7 +342,7 @@ namespace dradalix
 
                     Object cmdecho = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("CMDECHO");
 
-                    string strFileNameNew_name = strFileNameNew.Replace(@"\", "/");
+                    string strFileNameNew_name = strFileNameNew.Replace(pthSep, lspSep);
 
                     string plot_to_file = "N";
                     string str = "";
@@ -452,7 +452,7 @@ namespace dradalix
 
                     Object cmdecho = ZwSoft.ZwCAD.ApplicationServices.Application.GetSystemVariable("CMDECHO");
 
-                    string strFileNameNew_name = strFileNameNew.Replace(@"\", "/");
+                    string strFileNameNew_name = strFileNameNew.Replace(pthSep, lspSep);
 
                     string plot_to_file = "N";
                     string str = "";
