@@ -38,8 +38,6 @@ namespace dradalix
                 {
                     return;
                 }
-                Editor editor = doc.Editor;
-                string MenuName = Application.GetSystemVariable("MENUNAME") + ".cuix";
                 if (!UtilWF.Get_ReadText(dbconn.ExePath + "loadcuix.txt").Equals("yes"))
                 {
                     Application.LoadPartialMenu(MenuFile.ToLower());
@@ -62,8 +60,6 @@ namespace dradalix
             {
                 return;
             }
-            Editor editor = doc.Editor;
-            string MenuName = Application.GetSystemVariable("MENUNAME") + ".cuix";
             Application.UnloadPartialMenu(MenuFile.ToLower());
         }
 

@@ -58,9 +58,6 @@ namespace dradalix
                     var doc = docManager.Open(strFileName, false);
                     using (doc.LockDocument())
                     {
-                        var db = doc.Database;
-                        var ed = doc.Editor;
-
                         doc.LispEnded += new EventHandler(doc_LispEnded);
 
                         doc.SendStringToExecute("._zoom extents ", true, false, false);
@@ -116,10 +113,6 @@ namespace dradalix
                     var doc = docManager.Open(strFileName, false);
                     using (doc.LockDocument())
                     {
-                        var db = doc.Database;
-                        var ed = doc.Editor;
-
-
                         dynamic res = Application.ZcadApplication;
 
                         res.ZoomExtents();
@@ -163,8 +156,6 @@ namespace dradalix
 
                     var doc = docManager.Open(strFileName, false);
 
-                    var db = doc.Database;
-                    var ed = doc.Editor;
                     doc.SendStringToExecute("._zoom extents ", false, false, false);
                     // The current CMDECHO is captured here and restored after the save, so turning
                     // echo off only lasts for the SAVEAS.

@@ -49,8 +49,7 @@ namespace dradalix
         {
             // Returns an empty string when no interface is up.
             string result = string.Empty;
-            NetworkInterface[] allNetworkInterfaces = NetworkInterface.GetAllNetworkInterfaces();
-            foreach (NetworkInterface networkInterface in allNetworkInterfaces)
+            foreach (NetworkInterface networkInterface in NetworkInterface.GetAllNetworkInterfaces())
             {
                 if (networkInterface.OperationalStatus == OperationalStatus.Up)
                 {
