@@ -107,7 +107,7 @@ namespace dradalix
                 ptsAng.Clear();
                 filtermethod = "WI";
                 padskip1 = 10;
-                padskip1 = 10;
+                padskip2 = 10;
 
                 lisp.selectplot = selectplot;
                 string tag1 = "";
