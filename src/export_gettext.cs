@@ -286,17 +286,17 @@ namespace dradalix
         private int get_arrayindex(double px, double py)
         {
             int idx = 0;
-            int aa = 0;
+            int found = 0;
             foreach (Point3d p in ptsTextPos)
             {
                 if (p.X == px && p.Y == py)
                 {
-                    aa = idx;
+                    found = idx;
                     break;
                 }
                 idx++;
             }
-            return aa;
+            return found;
         }
 
         /// <summary>
